@@ -10,7 +10,7 @@ namespace mgmtdashboard
     /// Holds the loan-watch stamping query against reportbiz.dashd_transactiondetails. It runs on
     /// the connection and adapter carried by the ldclasslibrary object the caller passes in.
     /// </summary>
-    public class dashdetails
+    public partial class dashdetails
     {
 
         /*******************************************************************************************/

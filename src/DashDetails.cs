@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
         public dashdetails()
         {

@@ -8,7 +8,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns one row per grouped order line for the firm in gcFirmnumber and the given
@@ -569,7 +569,7 @@ namespace mgmtdashboard
                 // The adapter and connection are disposed and cleared on every path, including the
                 // early returns. After any call, the caller's ldclasslibrary needs a new
                 // connection before reuse.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();

@@ -10,7 +10,7 @@ namespace mgmtdashboard
     /// Builds the dashboard tables for one transaction date. Each method returns a named DataTable,
     /// or null with gcErrormessage set.
     /// </summary>
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns opening balance, closing balance and net movement per customer category up to

@@ -3,7 +3,7 @@ namespace mgmtdashboard
 	using System;
 	using System.Data;
 	using Oracle.ManagedDataAccess.Client;
-	public class dashdetails
+	public partial class dashdetails
 	{
 		/// <summary>
 		/// Returns a table named tblDashboard, or null with the reason left in gcErrormessage. The

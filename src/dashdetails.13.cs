@@ -7,7 +7,7 @@ using System.Data;
 using Microsoft.VisualBasic;
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace mgmtdashboard
                 lcSql += "(outs.outstockout_ticketdisc - outs.outstockout_earlysettleadj) as ticketdiscount ,";
                 // The payment-term percentage is divided by 100. Example: 2000 excluding tax at
                 // 2.5 percent gives an early-pay discount of 50.
-                lcSql += "outs.outstockout_totalexctax * (PLS.PAYTERM_EARLYDISCPER/100) earlypay_disc, ";
+                lcSql += "outs.outstockout_totalexctax * (PLS.PAYTERM_EARLYDISCPER/100) earlypay_disc ";
                 lcSql += "from ldoutstockout outs,";
                 lcSql += "ldbascust bas,";
                 lcSql += "ldpayterm pls ";

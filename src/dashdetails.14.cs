@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns one row per firm with the obligation totals, or null when the connection is

@@ -16,7 +16,7 @@ namespace mgmtdashboard
     /// set. On every return path the finally block disposes gcConn and sets it to null, so the
     /// caller must supply a newly opened connection before each call.
     /// </summary>
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns every voucher of the day whose payment mode is an active external payment mode.

@@ -13,7 +13,7 @@ using System.Messaging;
 using Ldcommon;
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns the firm's accounts dormant past the threshold on tdTransactiondate, one line
@@ -306,7 +306,7 @@ namespace mgmtdashboard
                 // This runs on every exit, the early returns included, so gcConn is disposed and
                 // set to null afterwards. Each call needs a newly opened connection from the
                 // caller.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

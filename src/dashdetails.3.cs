@@ -11,7 +11,7 @@ namespace mgmtdashboard
     /// open connection, and in every case, success or failure, closes and disposes it and sets
     /// gcConn to null. Supply a freshly opened connection for each call.
     /// </summary>
-    public class dashdetails
+    public partial class dashdetails
     {
         //Returns the Billsdetails based on the transaction date.
         public DataTable Billprocessdetails(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon)
@@ -161,7 +161,7 @@ namespace mgmtdashboard
                 // This runs after every return in the try, including the early returns for a
                 // closed connection or a 32-bit process, so gcConn is always disposed and nulled
                 // when the method ends.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -329,7 +329,7 @@ namespace mgmtdashboard
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -475,7 +475,7 @@ namespace mgmtdashboard
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -10,7 +10,7 @@ namespace mgmtdashboard
     /// transaction date. Each method returns null on failure, with the reason left in
     /// loLdcommon.gcErrormessage.
     /// </summary>
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// Returns the product markup table, named "T1". The caller must pass an open connection in

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace mgmtdashboard
 {
-    public class dashdetails
+    public partial class dashdetails
     {
         /// <summary>
         /// To get mgmt contract details

@@ -1,0 +1,3 @@
+-- Stand-in for the Oracle server's own rules that PostgreSQL with orafce lacks: implicit
+-- conversions and functions, made in the oracle schema, which every session of the stand-in
+-- searches first. Loaded by stubs/postgres.sh as the superuser, before sql/schema.sql.

@@ -327,7 +327,7 @@ namespace Oracle.ManagedDataAccess.Client
                 List<Node> loValue = Trimmed(toValue);
                 bool llLiteral = loValue.Count == 1 && (loValue[0].Kind == Kind.String || loValue[0].Is("NULL"));
                 if (llText && !tlFirst && !llLiteral)
-                    return new Node(Kind.Group, null, new List<Node> { Raw("CAST"), new Node(Kind.Group, null, toValue), Raw(" AS text") });
+                    return new Node(Kind.Group, null, new List<Node> { Raw("CAST"), new Node(Kind.Group, null, toValue.Concat(new[] { Raw(" AS text") }).ToList()) });
                 return new Node(Kind.Group, null, toValue);
             };
             int i = 1;

@@ -338,7 +338,8 @@ namespace Oracle.ManagedDataAccess.Client
             }
             if (i < loArguments.Count)
                 loCase.AddRange(new[] { Raw(" ELSE "), loResult(loArguments[i], false) });
-            loCase.Add(Raw(" END"));
+            // a space after END, as a word may follow the call directly: decode(..)else
+            loCase.Add(Raw(" END "));
             return loCase;
         }
 

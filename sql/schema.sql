@@ -31,3 +31,54 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- Institutiondetails, LogicalStockdetails, LogicalLimitdetails (dashdetails.10.cs)
+CREATE TABLE salebill (
+    item_type varchar2(20),
+    tran_dt date,
+    due_date date,
+    opening_stock_type varchar2(1),
+    amount numeric,
+    balance numeric,
+    penalty_amount numeric,
+    credit numeric,
+    debit numeric,
+    tag varchar2(10),
+    lock_status varchar2(1),
+    locked numeric,
+    acnut varchar2(20),
+    opening_stock_ref_no varchar2(20)
+);
+
+CREATE TABLE openingstock (
+    firm_code varchar2(20),
+    itemtype varchar2(20),
+    item_type varchar2(20),
+    smonth date,
+    str_tdt date,
+    opening_stock_type varchar2(1),
+    amount numeric,
+    kcttamountscn_tdt date,
+    kcttamountscn_amt numeric
+);
+
+CREATE TABLE firm (
+    firm_code varchar2(20)
+);
+
+CREATE TABLE transactionmaster (
+    item_type varchar2(20)
+);
+
+CREATE TABLE customer (
+    firm_code varchar2(20),
+    item_type varchar2(20)
+);
+
+CREATE TABLE credit_limit (
+    firm_code varchar2(20),
+    item_type varchar2(20),
+    locked_by varchar2(1),
+    max_limit_amt numeric,
+    limit_status varchar2(1)
+);

@@ -45,9 +45,9 @@ namespace mgmtdashboard
                 // AU fixes the eight category rows. Every later join is a LEFT JOIN on ITEM_TYPE,
                 // so each category appears even without figures, with null balance columns.
                 lcSql = string.Empty;
-                lcSql += " SELECT au.ITEM_TYPE AS ITEM_TYPE,au.NAME AS DESCRIPTION,au.ITEM_TYPE AS ITEM_ORDER" + Environment.NewLine;
+                lcSql += " SELECT au.ITEM_TYPE AS ITEM_TYPE,au.NAME AS DESCRIPTION,au.ITEM_ORDER AS ITEM_ORDER,OPENING_BALANCE,CLOSING_BALANCE,NET_DEBIT,NET_CREDIT,NET_OPAMT" + Environment.NewLine;
                 lcSql += " FROM" + Environment.NewLine;
-                lcSql += " (SELECT 1 ITEM_TYPE, 'BOFFIRM' NAME,'BOFFIRM' ITEM_TYPE FROM DUAL" + Environment.NewLine;
+                lcSql += " (SELECT 1 ITEM_ORDER, 'BOFFIRM' NAME,'BOFFIRM' ITEM_TYPE FROM DUAL" + Environment.NewLine;
                 lcSql += " UNION ALL " + Environment.NewLine;
                 lcSql += " SELECT 2 ITEM_TYPE, 'Customer' NAME,'Customer' ITEM_TYPE FROM DUAL" + Environment.NewLine;
                 lcSql += " UNION ALL " + Environment.NewLine;
@@ -86,10 +86,10 @@ namespace mgmtdashboard
                 lcSql += "  SALEBILL DD WHERE (TO_CHAR(TRAN_DT,'DD/MM/YYYY')) = (TO_CHAR((SELECT MAX(SMONTH) STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'DD/MM/YYYY'))" + Environment.NewLine;
                 lcSql += "  GROUP BY COALESCE(ITEM_TYPE,ITEM_TYPE ,'NA')" + Environment.NewLine;
                 lcSql += " UNION ALL " + Environment.NewLine;
-                lcSql += " SELECT (case WHEN OPENING_STOCK_TYPE = 'D' THEN SUM(AMOUNT) ELSE SUM(-AMOUNT)END)AS BALAMT,COALESCE(ITEM_TYPE,ITEM_TYPE,'NA')AS ITEM_TYPE  FROM"+Environment.NewLine;
-                lcSql += " SALEBILL  WHERE (TO_CHAR(TRAN_DT,'DD/MM/YYYY')) >= (TO_CHAR((SELECT MAX(STR_TDT) STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'DD/MM/YYYY')) " + Environment.NewLine;
-                lcSql += " AND (TO_CHAR(TRAN_DT,'DD/MM/YYYY')) <= TO_CHAR('"+ tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
-                lcSql += " group by COALESCE(item_type,'NA') " + Environment.NewLine;
+                lcSql += " SELECT SUM(case WHEN OPENING_STOCK_TYPE = 'D' THEN AMOUNT ELSE -AMOUNT END)AS BALAMT,COALESCE(ITEM_TYPE,ITEM_TYPE,'NA')AS ITEM_TYPE  FROM"+Environment.NewLine;
+                lcSql += " SALEBILL  WHERE (TO_DATE(TRAN_DT,'DD/MM/YYYY')) >= (TO_DATE((SELECT MAX(STR_TDT) STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'DD/MM/YYYY')) " + Environment.NewLine;
+                lcSql += " AND (TO_DATE(TRAN_DT,'DD/MM/YYYY')) <= TO_DATE('"+ tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
+                lcSql += " group by COALESCE(item_type,item_type,'NA') " + Environment.NewLine;
                 lcSql += " UNION ALL" + Environment.NewLine;
                 lcSql += "  SELECT ROUND(SUM(SaleBill.BALANCE),2) AS BALAMT,COALESCE(SaleBill.ITEM_TYPE,SaleBill.ITEM_TYPE,'NA') AS ITEM_TYPE FROM SaleBill INNER JOIN "+Environment.NewLine;
                 lcSql += " (SELECT  * FROM openingstock WHERE smonth IN (SELECT MAX(smonth)from openingstock where itemtype=:firmno)and itemtype=:firmno) OpeningStock " + Environment.NewLine;
@@ -98,13 +98,12 @@ namespace mgmtdashboard
                 lcSql += "  AND Salebill.tran_dt <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')" + Environment.NewLine;
                 lcSql += "  AND SALEBILL.tag = 'SBL' AND Salebill.lock_status = 'L'"  + Environment.NewLine;
                 lcSql += " GROUP BY COALESCE(Salebill.ITEM_TYPE,Salebill.ITEM_TYPE,'NA') " + Environment.NewLine;
-                lcSql += " ORDER BY ROUND(SUM(SaleBill.BALANCE),2) desc" + Environment.NewLine;
                 lcSql += "  )D inner join transactionmaster E on d.item_type=e.item_type group by E.ITEM_TYPE)CB ON CB.ITEM_TYPE=AU.ITEM_TYPE" + Environment.NewLine;
 
                 lcSql += " LEFT JOIN(" + Environment.NewLine;
                 // NET_OPAMT counts 'D' as negative here, the opposite of the opening-balance sign
                 // above.
-                lcSql += " SELECT ROUND(sum(case OPENING_STOCK_TYPE when 'D' then - Amount end),2) AS NET_DEBIT,ROUND(sum(case OPENING_STOCK_TYPE when 'D' then Amount end),2) AS NET_CREDIT,ROUND(SUM(case OPENING_STOCK_TYPE when 'D' then 0-amount else amount end),2) AS NET_OPAMT,COALESCE(item_type,(item_type),'NA') AS ITEM_TYPE" + Environment.NewLine;
+                lcSql += " SELECT ROUND(sum(case OPENING_STOCK_TYPE when 'D' then - Amount end),2) AS NET_DEBIT,ROUND(sum(case OPENING_STOCK_TYPE when 'C' then Amount end),2) AS NET_CREDIT,ROUND(SUM(case OPENING_STOCK_TYPE when 'D' then 0-amount else amount end),2) AS NET_OPAMT,COALESCE(item_type,(item_type),'NA') AS ITEM_TYPE" + Environment.NewLine;
                 lcSql += " FROM SALEBILL WHERE upper(substr(Tag,1,2))='DB' and lock_status = 'L' and";
                 lcSql +=" to_date(tran_Dt, 'DD/mm/YYYY') <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')"+ Environment.NewLine;
                 lcSql += " and  to_date(tran_dt, 'DD/mm/YYYY') >= to_date((SELECT to_char(MAX(STR_TDT),'DD/mm/YYYY') STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'dd/mm/yyyy')" + Environment.NewLine;
@@ -247,8 +246,8 @@ namespace mgmtdashboard
                 lcSql += "  ROUND(SUM(DECODE(a.OPENING_STOCK_TYPE,'D',DEBIT,-DEBIT)),2) AMOUNT," + Environment.NewLine;
                 lcSql += "  ROUND(SUM(DECODE(OPENING_STOCK_TYPE,'C',DEBIT,-DEBIT)),2) PENALTY_AMOUNT ," + Environment.NewLine;
                 lcSql += "  'L' LOCK_STATUS,round(SUM(DECODE(OPENING_STOCK_TYPE,'D',-DEBIT,DEBIT)),2) BALANCE" + Environment.NewLine;
-                lcSql += " ,CASE WHEN TO_CHAR(A.DUE_DATE,'YYYYMMDD')<= " + Environment.NewLine;
-                lcSql += " TO_CHAR(TO_DATE('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy'),'YYYYMMDD') THEN decode(A.OPENING_STOCK_TYPE,'D','-1','1')else 0 END PAST_INVOICE_FLAG" + Environment.NewLine;
+                lcSql += " ,SUM(CASE WHEN TO_CHAR(A.DUE_DATE,'YYYYMMDD')<= " + Environment.NewLine;
+                lcSql += " TO_CHAR(TO_DATE('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy'),'YYYYMMDD') THEN decode(A.OPENING_STOCK_TYPE,'D',-1,1)else 0 END) PAST_INVOICE_FLAG" + Environment.NewLine;
                 // Debit-tagged entries from the latest opening-stock date up to tdTransactiondate,
                 // grouped per item type.
                 lcSql += " FROM SALEBILL A WHERE upper(substr(Tag,1,2))='DB'" + Environment.NewLine;
@@ -258,10 +257,8 @@ namespace mgmtdashboard
                 lcSql += "  GROUP BY COALESCE(ITEM_TYPE,(ITEM_TYPE),'NA')" + Environment.NewLine;
                 lcSql += " UNION ALL" + Environment.NewLine;
                 lcSql += " SELECT COALESCE(A.ITEM_TYPE,A.ITEM_TYPE,'NA') AS ITEM_TYPE,"+Environment.NewLine;
-                // The text literals '0' stand in the numeric columns and rely on Oracle converting
-                // them to match the union's column types.
-                lcSql += " round(sum(kcctAmountSCN_AMT),2) AMOUNT  ,'0' PENALTY_AMOUNT,'L' as LOCK_STATUS"+Environment.NewLine;
-                lcSql += " ,round(sum(kcctAmountSCN_AMT),2) BALANCE,'0' PAST_INVOICE_FLAG FROM OPENINGSTOCK A"+Environment.NewLine;
+                lcSql += " round(sum(kcttAmountSCN_AMT),2) AMOUNT  ,0 PENALTY_AMOUNT,'L' as LOCK_STATUS"+Environment.NewLine;
+                lcSql += " ,round(sum(kcttAmountSCN_AMT),2) BALANCE,0 PAST_INVOICE_FLAG FROM OPENINGSTOCK A"+Environment.NewLine;
                 lcSql += " WHERE A.KCTTAMOUNTSCN_AMT>0 and TO_DATE(TO_CHAR(A.KCTTAMOUNTSCN_TDT,'dd/MM/yyyy'),'dd/MM/yyyy')<=TO_DATE('"+ tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/MM/yyyy')" + Environment.NewLine;
                 lcSql += " and TO_DATE(TO_CHAR(A.KCTTAMOUNTSCN_TDT,'dd/MM/yyyy'),'dd/MM/yyyy')>=(SELECT MAX(KCTTamountSCN_TDT)" + Environment.NewLine;
                 lcSql += " FROM OPENINGSTOCK WHERE ITEMTYPE=:firmno)"+Environment.NewLine;
@@ -274,6 +271,7 @@ namespace mgmtdashboard
                 // the union.
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("firmno", OracleDbType.Varchar2).Value = (object)loLdcommon.gcFirmnumber ?? DBNull.Value;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add("1", OracleDbType.Date).Value = tdTransactiondate;
                 DataTable loDatatable = new DataTable();
                 loLdcommon.moDataadapter.Fill(loDatatable);
                 loDatatable.TableName = "Logicalstockdetails";

@@ -31,3 +31,21 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- Contractdetails (dashdetails.8.cs)
+CREATE TABLE pt_owner_contract_vw (
+    client_no varchar2(20),
+    transaction_date date,
+    firm_no varchar2(10),
+    owner_no varchar2(20),
+    business_line varchar2(20),
+    transaction_code varchar2(20),
+    reserve_daily_reserve numeric,
+    fin_reserve_balance numeric
+);
+
+CREATE TABLE fir_owner_vw (
+    owner_no varchar2(20),
+    business_line varchar2(20),
+    transaction_code varchar2(20)
+);

@@ -43,15 +43,15 @@ namespace mgmtdashboard
                 // Remaining_Days is the balance total divided by the daily reserve total, for
                 // example 3000 / 150 = 20. If the daily reserve total is zero, Oracle raises an
                 // error, which the catch block turns into a null result.
-                lcSqlstatement = lcSqlstatement + "select PTB.RESERVE_DAILY_RESERVE,sum(PTB.FIN_RESERVE_BALANCE) Reserve_Balance,"
-                                                + "(sum(PTB.FIN_RESERVE_BALANCE)/SUM(RESERVE_DAILY_RESERVE))Remaining_Days "
+                lcSqlstatement = lcSqlstatement + "select PT.RESERVE_DAILY_RESERVE,sum(PT.FIN_RESERVE_BALANCE) Reserve_Balance,"
+                                                + "(sum(PT.FIN_RESERVE_BALANCE)/SUM(RESERVE_DAILY_RESERVE))Remaining_Days "
                                                 + "from pt_owner_contract_vw pt "
-                                                + "wherePT.CLIENT_NO = '021000401'"
+                                                + "where PT.CLIENT_NO = '021000401'"
                                                  + "and PT.TRANSACTION_DATE = :tdTransactiondate "
                                                  + "and PT.FIRM_NO = :lcFirmnumber "
                                                  + "and PT.owner_no in (select f.owner_no from fir_owner_vw f  "
                                                  + "where  PT.business_line = F.business_line  "
-                                                 + "and PT.transaction_code = T.TRANSACTION_CODE) "
+                                                 + "and PT.transaction_code = F.TRANSACTION_CODE) "
                                                 + "group by RESERVE_DAILY_RESERVE";
 
 

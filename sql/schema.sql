@@ -49,3 +49,36 @@ CREATE TABLE fir_owner_vw (
     business_line varchar2(20),
     transaction_code varchar2(20)
 );
+
+-- Masterdatadetails, Masternonsettledatadetails, Poadetails, Pledgedetails (dashdetails.9.cs)
+CREATE TABLE bcs_acc_trf_dtl_t (
+    accd_trf_cd varchar2(20),
+    accd_com_cd varchar2(10),
+    accd_accpt_no varchar2(20),
+    accd_bo_accid varchar2(20),
+    accd_sub_acc varchar2(20),
+    accd_isin varchar2(12),
+    accd_sb_type varchar2(10),
+    accd_trf_qty numeric,
+    accd_trans_typ char(1),
+    accd_lst_tableid varchar2(40),
+    accd_row_id varchar2(20),
+    accd_rec_id varchar2(20),
+    accd_dptype varchar2(10),
+    accd_trd_rct_dt date,
+    accd_short_name varchar2(60),
+    accd_caf_cd varchar2(20)
+);
+
+CREATE TABLE bcs_accpt_t (
+    accp_firm_no varchar2(10),
+    accp_caf_cd varchar2(20),
+    accp_isin varchar2(12),
+    accp_group varchar2(10),
+    accp_inst_cd varchar2(10),
+    accp_broker_no varchar2(20),
+    accp_stock_nm varchar2(60),
+    accp_isin_prms char(1),
+    accp_eff_dt date,
+    tradeaccount varchar2(20)
+);

@@ -203,7 +203,7 @@ namespace mgmtdashboard
                 }
                 lcselectstring = string.Empty;
                 lcselectstring = lcselectstring + " Select ";
-                lcselectstring = lcselectstring + " accd_isin,";
+                lcselectstring = lcselectstring + " accd_a.accd_isin,";
                 lcselectstring = lcselectstring + " accd_short_name,";
                 lcselectstring = lcselectstring + " ACCD_SUB_ACC,";
                 lcselectstring = lcselectstring + " accd_short_name, ";
@@ -250,7 +250,7 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + " ,( SELECT accd_isin ";
                 lcselectstring = lcselectstring + " ,accd_short_name ";
                 lcselectstring = lcselectstring + " FROM ";
-                lcselectstring = lcselectstring + " (SELECT accd_isin ";
+                lcselectstring = lcselectstring + " (SELECT accd_isin,accd_short_name ";
                 lcselectstring = lcselectstring + " FROM bcs_acc_trf_dtl_t ";
                 lcselectstring = lcselectstring + " ) accd_a ,";
                 lcselectstring = lcselectstring + " (SELECT accp_caf_cd  ,";

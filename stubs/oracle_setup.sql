@@ -9,3 +9,8 @@ CREATE FUNCTION oracle.to_date(timestamp, text) RETURNS oracle.date
 -- Oracle's unary minus of character data: the text is converted to a number first
 CREATE FUNCTION oracle.negate_text(text) RETURNS numeric AS $$ SELECT -$1::numeric $$ LANGUAGE sql IMMUTABLE;
 CREATE OPERATOR oracle.- (RIGHTARG = text, FUNCTION = oracle.negate_text);
+
+-- Oracle's NVL of character values (a VARCHAR2 or CHAR column with a text literal) gives VARCHAR2;
+-- orafce's nvl overloads leave nvl(varchar2, unknown) ambiguous.
+CREATE FUNCTION oracle.nvl(text, text) RETURNS oracle.varchar2 LANGUAGE sql IMMUTABLE
+    AS $$SELECT CAST(coalesce($1, $2) AS oracle.varchar2)$$;

@@ -349,6 +349,8 @@ namespace Oracle.ManagedDataAccess.Client
         private static List<Node> RewriteSelect(List<Node> toNodes, ref int tnViews)
         {
             int lnFirst = NextSignificant(toNodes, 0);
+            // the branch after UNION ALL starts with its ALL
+            if (lnFirst >= 0 && toNodes[lnFirst].Is("ALL")) lnFirst = NextSignificant(toNodes, lnFirst + 1);
             if (lnFirst < 0 || !toNodes[lnFirst].Is("SELECT")) return toNodes;
             int lnFrom = toNodes.FindIndex(n => n.Is("FROM"));
             if (lnFrom < 0) return toNodes;

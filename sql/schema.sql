@@ -31,3 +31,60 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- Billprocessdetails, Stampdetails, Sttdetails (dashdetails.3.cs)
+CREATE TABLE billnumbers (
+    billnumberid numeric,
+    firmid numeric,
+    draftbilled char(1),
+    hold char(1),
+    printdate date,
+    updatedts date,
+    authorid varchar2(20)
+);
+
+CREATE TABLE bills (
+    billnumberid numeric,
+    firmid numeric,
+    billingtype varchar2(20),
+    draftbilled char(1),
+    hold char(1),
+    batch_id numeric,
+    bill_stamp_date date,
+    tl_modified_ts date
+);
+
+CREATE TABLE firm (
+    firmnumber numeric,
+    firmname varchar2(60)
+);
+
+CREATE TABLE stamp (
+    billnumberid numeric,
+    firmid numeric
+);
+
+CREATE TABLE bill_misc_fees (
+    billnumberid numeric,
+    bmf_type_id numeric,
+    stt_id numeric
+);
+
+CREATE TABLE trustinvoices (
+    billnumberid numeric,
+    xdate date
+);
+
+CREATE TABLE bills_active (
+    billnumberid numeric,
+    draftbilled char(1),
+    hold char(1),
+    batch_id numeric,
+    bill_stamp_date date,
+    tl_modified_ts date
+);
+
+CREATE TABLE trustinvoices_active (
+    billnumberid numeric,
+    xdate date
+);

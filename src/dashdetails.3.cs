@@ -65,7 +65,7 @@ namespace mgmtdashboard
                 strsql = strsql + "                                                                             END) ";
                 strsql = strsql + "                                                                   END ";
                 strsql = strsql + "                                                    END ";
-                strsql = strsql + "END AS IDBStatus,  ";
+                strsql = strsql + "END END AS IDBStatus,  ";
                 strsql = strsql + " b.PrintDate,b.updatedTs, ";
                 // The CASE has no ELSE, so UENID is null for any row whose draftbilled is not 'F'.
                 strsql = strsql + " CASE WHEN B.draftbilled ='F' THEN NVL( (select  B.authorId from dual),'') End  AS UENID";
@@ -97,7 +97,7 @@ namespace mgmtdashboard
                 strsql = strsql + "                                                                             END) ";
                 strsql = strsql + "                                                                   END ";
                 strsql = strsql + "                                                    END ";
-                strsql = strsql + "END AS IDBStatus,  ";
+                strsql = strsql + "END END AS IDBStatus,  ";
                 strsql = strsql + " b.PrintDate,b.updatedTs, ";
                 strsql = strsql + " CASE WHEN B.draftbilled ='F' THEN NVL( (select  B.authorId from dual),'') End  AS UENID";
                 strsql = strsql + " from BillNumbers b,Bills bi,Firm a ";

@@ -62,8 +62,11 @@ CREATE TABLE openingstock (
     kcttamountscn_amt numeric
 );
 
+-- firm is read by Institutiondetails (dashdetails.10.cs) and Billprocessdetails (dashdetails.3.cs)
 CREATE TABLE firm (
-    firm_code varchar2(20)
+    firm_code varchar2(20),
+    firmnumber numeric,
+    firmname varchar2(60)
 );
 
 CREATE TABLE transactionmaster (
@@ -132,4 +135,56 @@ CREATE TABLE bcs_accpt_t (
     accp_isin_prms char(1),
     accp_eff_dt date,
     tradeaccount varchar2(20)
+);
+
+-- Billprocessdetails, Stampdetails, Sttdetails (dashdetails.3.cs)
+CREATE TABLE billnumbers (
+    billnumberid numeric,
+    firmid numeric,
+    draftbilled char(1),
+    hold char(1),
+    printdate date,
+    updatedts date,
+    authorid varchar2(20)
+);
+
+CREATE TABLE bills (
+    billnumberid numeric,
+    firmid numeric,
+    billingtype varchar2(20),
+    draftbilled char(1),
+    hold char(1),
+    batch_id numeric,
+    bill_stamp_date date,
+    tl_modified_ts date
+);
+
+CREATE TABLE stamp (
+    billnumberid numeric,
+    firmid numeric
+);
+
+CREATE TABLE bill_misc_fees (
+    billnumberid numeric,
+    bmf_type_id numeric,
+    stt_id numeric
+);
+
+CREATE TABLE trustinvoices (
+    billnumberid numeric,
+    xdate date
+);
+
+CREATE TABLE bills_active (
+    billnumberid numeric,
+    draftbilled char(1),
+    hold char(1),
+    batch_id numeric,
+    bill_stamp_date date,
+    tl_modified_ts date
+);
+
+CREATE TABLE trustinvoices_active (
+    billnumberid numeric,
+    xdate date
 );

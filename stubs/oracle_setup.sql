@@ -11,6 +11,7 @@ CREATE FUNCTION oracle.negate_text(text) RETURNS numeric AS $$ SELECT -$1::numer
 CREATE OPERATOR oracle.- (RIGHTARG = text, FUNCTION = oracle.negate_text);
 
 -- Oracle's NVL of character values (a VARCHAR2 or CHAR column with a text literal) gives VARCHAR2;
--- orafce's nvl overloads leave nvl(varchar2, unknown) ambiguous.
+-- orafce's nvl overloads leave nvl(varchar2, unknown) and nvl(varchar2, NULL), from NVL(x, ''), ambiguous.
 CREATE FUNCTION oracle.nvl(text, text) RETURNS oracle.varchar2 LANGUAGE sql IMMUTABLE
     AS $$SELECT CAST(coalesce($1, $2) AS oracle.varchar2)$$;
+

@@ -31,3 +31,43 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- Transactiondetails (DashDetails.cs): taccode is compared with numbers and, in lower() and
+-- LIKE, read as text
+CREATE TABLE lntxnview (
+    cmpcode varchar2(10),
+    trandate date,
+    trancode numeric,
+    d_c char(1),
+    cashtran numeric,
+    cuscode numeric,
+    loancode numeric,
+    acctcode varchar2(20),
+    accttype numeric,
+    moneyin numeric,
+    moneyout numeric,
+    taccode numeric,
+    taccodecr numeric,
+    transrowid varchar2(20),
+    loan_num varchar2(20)
+);
+
+CREATE TABLE tbtrans (
+    cmpcode varchar2(10),
+    trandate date,
+    trancode numeric
+);
+
+CREATE TABLE lndisb (
+    cmpcode varchar2(10),
+    disbdate date,
+    d_c char(1),
+    taccode numeric
+);
+
+CREATE TABLE lnagentdetailsview (
+    cmpcode varchar2(10),
+    lndate date,
+    methtype varchar2(20),
+    agenbalance numeric
+);

@@ -61,12 +61,12 @@ namespace mgmtdashboard
                 // customer is counted once, however many loan rows that customer has.
                 lcSelectsql = lcSelectsql + "Count(Distinct Case When cuscode != 0 And loancode != 0 Then cuscode Else Null End) As Loandisbcustomercount, ";
                 lcSelectsql = lcSelectsql + "Count(acctcode) As Transactioncount, ";
-                // The sixth column is text in most branches, because to_char is used. Any new
+                // The sixth column is text in every branch, mostly through to_char. Any new
                 // branch must also give a type that can be combined at that position. For example,
                 // to_char(1234.5,'9999999999999.00') gives ' 1234.50', padded with a leading space
                 // for the sign.
                 lcSelectsql = lcSelectsql + "To_char(Coalesce(0,0.00),'9999999999999.00') As Morethanonehundredthousand ";
-                lcSelectsql = lcSelectsql + " From lntxnview Where timecreated = :firmnumber ";
+                lcSelectsql = lcSelectsql + " From lntxnview Where cmpcode = :firmnumber ";
                 lcSelectsql = lcSelectsql + " And trancode != 370 And trandate = :trandate";
                 lcSelectsql = lcSelectsql + " Union All ";
                 lcSelectsql = lcSelectsql + " Select Coalesce(0,0) As Cashin, ";
@@ -77,18 +77,18 @@ namespace mgmtdashboard
                 lcSelectsql = lcSelectsql + " 0 as loandisbusintomercount, ";
                 // Transactions Authorised
                 lcSelectsql = lcSelectsql + " 0 As Transactioncount, ";
-                lcSelectsql = lcSelectsql + " 0 As Morethanonehundredthousand ";
+                lcSelectsql = lcSelectsql + " '0' As Morethanonehundredthousand ";
                 lcSelectsql = lcSelectsql + " from tbtrans";
                 // Where firm
                 lcSelectsql = lcSelectsql + " Where cmpcode = :firmnumber";
                 lcSelectsql = lcSelectsql + " And trancode = 370 And trandate = :trandate";
                 lcSelectsql = lcSelectsql + " UNION ALL ";
                 lcSelectsql = lcSelectsql + " Select count(rowid) as cashin, ";
-                lcSelectsql = lcSelectsql + " 0-Sum((Case Where  (b.d_c='D' And (c.taccode=15 Or c.taccode Like '3%')) Then 1 Else 0 End)) as netcashin, ";
+                lcSelectsql = lcSelectsql + " 0-Sum((Case When  (tb.d_c='D' And (tb.taccode=15 Or tb.taccode Like '3%')) Then 1 Else 0 End)) as netcashin, ";
                 lcSelectsql = lcSelectsql + " 0 As customercount, ";
                 lcSelectsql = lcSelectsql + " 0 As loaninbusinesscount, ";
                 lcSelectsql = lcSelectsql + " 0 As Transactioncount, ";
-                lcSelectsql = lcSelectsql + " 0 as Morethanonehundredthousand ";
+                lcSelectsql = lcSelectsql + " '0' as Morethanonehundredthousand ";
                 lcSelectsql = lcSelectsql + " From lndisb tb";
                 lcSelectsql = lcSelectsql + " Where cmpcode = :firmnumber";
                 lcSelectsql = lcSelectsql + " and disbdate = :trandate";
@@ -112,14 +112,14 @@ namespace mgmtdashboard
                 lcSelectsql = lcSelectsql + " And d_c = 'D' And trandate = :trandate";
                 // Repayment
                 lcSelectsql = lcSelectsql + " UNION ALL ";
-                lcSelectsql = lcSelectsql + " Select Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then moneyin Else 0 End),0) As Cashin, ";
+                lcSelectsql = lcSelectsql + " Select Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then a.moneyin Else 0 End),0) As Cashin, ";
                 // Netcash In
-                lcSelectsql = lcSelectsql + " Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then moneyin Else 0 End),0) - Sum(Case When (b.d_c = 'C' And b.taccode Like '25%') Then moneyin Else 0 End) As Netcashin, ";
+                lcSelectsql = lcSelectsql + " Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then a.moneyin Else 0 End),0) - Sum(Case When (b.d_c = 'C' And b.taccode Like '25%') Then b.moneyin Else 0 End) As Netcashin, ";
                 lcSelectsql = lcSelectsql + " Count(Distinct Case When a.cuscode != 0 And a.cashtran In (2,5,11) Then a.cuscode End) As Customercount, ";
                 lcSelectsql = lcSelectsql + " Count(Distinct Case When (a.d_c = 'D' And (a.taccode = 15 Or lower(a.taccode) Like '3%'))Then a.cuscode End) as loandisbcustomercount, ";
                 // Transactions Authorised
                 lcSelectsql = lcSelectsql + " count(a.acctcode) As Transactioncount, ";
-                lcSelectsql = lcSelectsql + " to_char(Sum(Case When (a.cuscode != 0 And a.loancode != 0 And a.TranCode = 112 And a.accttype = 12) And (a.taccode = 100) And b.taccode Like '25%' then moneyin Else 0 end),'9999999999999.00') As Morethanonehundredthousand ";
+                lcSelectsql = lcSelectsql + " to_char(Sum(Case When (a.cuscode != 0 And a.loancode != 0 And a.TranCode = 112 And a.accttype = 12) And (a.taccode = 100) And b.taccode Like '25%' then a.moneyin Else 0 end),'9999999999999.00') As Morethanonehundredthousand ";
                 lcSelectsql = lcSelectsql + " From lntxnview a";
                 // The view is joined to itself on transrowid and loan_num. Every a row appears
                 // once per matching b row, so the sums and plain counts over a grow with the
@@ -133,16 +133,16 @@ namespace mgmtdashboard
                 lcSelectsql = lcSelectsql + " And a.d_c = 'D' And a.trandate = :trandate";
                 // Bank Increment
                 lcSelectsql = lcSelectsql + " UNION ALL ";
-                lcSelectsql = lcSelectsql + " Select Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then moneyin Else 0 End),0) As Cashin, ";
+                lcSelectsql = lcSelectsql + " Select Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then a.moneyin Else 0 End),0) As Cashin, ";
                 // Netcash In
-                lcSelectsql = lcSelectsql + " Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then moneyin Else 0 End),0) - Sum(Case When (b.d_c = 'C' And b.taccode Like '25%') Then moneyin Else 0 End) As Netcashin, ";
+                lcSelectsql = lcSelectsql + " Coalesce(Sum(Case When a.d_c = 'D' And a.cashtran In (2,5,11) Then a.moneyin Else 0 End),0) - Sum(Case When (b.d_c = 'C' And b.taccode Like '25%') Then b.moneyin Else 0 End) As Netcashin, ";
                 lcSelectsql = lcSelectsql + " Count(Distinct Case When a.cuscode != 0 And a.cashtran In (2,5,11) Then a.cuscode End) As Customercount, ";
                 lcSelectsql = lcSelectsql + " Count(Distinct Case When (a.d_c = 'D' And (a.taccode = 15 Or lower(a.taccode) Like '3%'))Then a.cuscode End) as loandisbcustomercount,";
                 // Transactions Authorised
                 lcSelectsql = lcSelectsql + "  Count(a.acctcode) As Transactioncount, ";
                 // Here the sixth column's alias differs from the other branches. The result still
                 // uses the first branch's name.
-                lcSelectsql = lcSelectsql + " to_char(Sum(Case When (a.cuscode != 0 And a.loancode != 0 And a.TranCode = 112 And a.accttype = 13) and (Moneyin >= 100000) And (a.taccode = 100) then moneyin Else 0 end),'9999999999999.00') As Morethanonehundredthousands ";
+                lcSelectsql = lcSelectsql + " to_char(Sum(Case When (a.cuscode != 0 And a.loancode != 0 And a.TranCode = 112 And a.accttype = 13) and (a.Moneyin >= 100000) And (a.taccode = 100) then a.moneyin Else 0 end),'9999999999999.00') As Morethanonehundredthousands ";
                 lcSelectsql = lcSelectsql + " From lntxnview a";
                 lcSelectsql = lcSelectsql + " Inner Join lntxnview b On (a.transrowid = b.transrowid And a.loan_num = b.loan_num)";
                 lcSelectsql = lcSelectsql + " Where a.cmpcode = :firmnumber";

@@ -276,6 +276,10 @@ namespace Oracle.ManagedDataAccess.Client
                     toNodes[i] = Raw("ctid");
                 else if (loNode.Is("minus") && !llQualified)
                     toNodes[i] = Raw("EXCEPT");
+                // NVL(e1, e2) as COALESCE, whose e2 takes e1's type: orafce's nvl overloads find a
+                // varchar2 e1 with a text literal ambiguous, as varchar2 casts implicitly to numbers
+                else if (loNode.Is("nvl") && !llQualified && llCall)
+                    toNodes[i] = Raw("COALESCE");
                 else if ((loNode.Is("nextval") || loNode.Is("currval")) && llQualified && i > 1 && toNodes[i - 2].Kind == Kind.Word)
                 {
                     // seq.nextval becomes nextval('seq')

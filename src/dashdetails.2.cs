@@ -53,7 +53,7 @@ namespace mgmtdashboard
                 cmdstr = string.Empty;
 
                 cmdstr = cmdstr + "  select ldemployee.firm_number as Firm_Number,ldemployee.emp_no as Gtpp_Code,ldemployee.f_name as Employee_Name,j1.Category as Staff_Category,ldemployee.nationality as Nationality, ";
-                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 // Effective_Month is the rounded month count from the relevant joining date. Rows
                 // with ORGANISATION_CODE 'K', or names containing 'NAJM EXTERNAL', count from doj;
                 // all other rows count from doj_company. For example, 15/03/2024 against a doj of
@@ -107,7 +107,7 @@ namespace mgmtdashboard
                 // ldemployee and ldtmploy with the same values appears only once.
                 cmdstr = cmdstr + " union ";
                 cmdstr = cmdstr + "  select ldemployee.firm_number as Firm_Number,ldemployee.emp_no as Gtpp_Code,ldemployee.f_name as Employee_Name,j1.Category as Staff_Category,ldemployee.nationality as Nationality, ";
-                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 cmdstr = cmdstr + "  CASE WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) = 'K' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj))" +
                     " WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) <> 'K' THEN Case When ldemployee.f_name like '%NAJM EXTERNAL%' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),ldemployee.doj_company)) END else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) END AS Effective_Month,";
 
@@ -226,7 +226,7 @@ namespace mgmtdashboard
                 cmdstr = string.Empty;
 
                 cmdstr = cmdstr + "  select ldemployee.firm_number as Firm_Number,ldemployee.emp_no as Gtpp_Code,ldemployee.f_name as Employee_Name,j1.Category as Staff_Category,ldemployee.nationality as Nationality, ";
-                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 cmdstr = cmdstr + "  CASE WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) = 'K' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj))" + 
                     " WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) <> 'K' THEN Case When ldemployee.f_name like '%NAJM EXTERNAL%' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj_company)) END ELSE round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) END AS Effective_Month,";
                 // In this view Basic_Salary and Earnings are both annualsalary, so the two columns
@@ -261,7 +261,7 @@ namespace mgmtdashboard
                 // same values appears once.
                 cmdstr = cmdstr + " union ";
                 cmdstr = cmdstr + "  select LDEMPLOYEE.firm_number as Firm_Number,LDEMPLOYEE.emp_no as Gtpp_Code,LDEMPLOYEE.f_name as Employee_Name,j1.Category as Staff_Category,LDEMPLOYEE.nationality as Nationality,";
-                cmdstr = cmdstr + "  LDEMPLOYEE.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  LDEMPLOYEE.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 cmdstr = cmdstr + "  CASE WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) = 'K' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj))" +
                     " WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) <> 'K' THEN Case When ldemployee.f_name like '%NAJM EXTERNAL%' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj_company)) end else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) END AS Effective_Month,";
                 cmdstr = cmdstr + "  unpledged_details_light.annualsalary as Basic_Salary,";
@@ -363,7 +363,7 @@ namespace mgmtdashboard
 
 
                 cmdstr = cmdstr + " select ldemployee.firm_number as Firm_Number,ldemployee.emp_no as Gtpp_Code,ldemployee.f_name as Employee_Name,j1.Category as Staff_Category,ldemployee.nationality as Nationality,";
-                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  ldemployee.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 cmdstr = cmdstr + "  CASE WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) = 'K' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj))" +
                     " WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) <> 'K' THEN Case When ldemployee.f_name like '%NAJM EXTERNAL%' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj_company)) END else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),LDEMPLOYEE.doj)) END AS Effective_Month,";
                 // Basic_Salary adds up ten history component columns. A null in any of them makes
@@ -405,7 +405,7 @@ namespace mgmtdashboard
                 // branch.
                 cmdstr = cmdstr + "  union ";
                 cmdstr = cmdstr + "  select LDEMPLOYEE.firm_number as Firm_Number,LDEMPLOYEE.emp_no as Gtpp_Code,LDEMPLOYEE.f_name as Employee_Name,j1.Category as Staff_Category,LDEMPLOYEE.nationality as Nationality,";
-                cmdstr = cmdstr + "  LDEMPLOYEE.doj_company as Joining_date,to_char(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + ",'DD-MM-YYYY') as Effective_Date," ;
+                cmdstr = cmdstr + "  LDEMPLOYEE.doj_company as Joining_date,to_char(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "),'DD-MM-YYYY') as Effective_Date," ;
                 cmdstr = cmdstr + "  CASE WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) = 'K' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "), LDEMPLOYEE.doj))" +
                     " WHEN TRIM(LDEMPLOYEE.ORGANISATION_CODE) <> 'K' THEN Case When LDEMPLOYEE.f_name like '%NAJM EXTERNAL%' THEN round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "), LDEMPLOYEE.doj)) else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "), LDEMPLOYEE.doj_company)) end else round(months_between(to_date(" + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "), LDEMPLOYEE.doj)) END AS Effective_Month,";
                 cmdstr = cmdstr + "  (HISTORYEMPLOYEE.amt_basic + HISTORYEMPLOYEE.COMMISION + HISTORYEMPLOYEE.ARREARS+HISTORYEMPLOYEE.RELTS_COST+HISTORYEMPLOYEE.MZ_COST+HISTORYEMPLOYEE.GEL_COST+HISTORYEMPLOYEE.MV_COST+HISTORYEMPLOYEE.HKG_COST+HISTORYEMPLOYEE.HTL_COST+HISTORYEMPLOYEE.SALARY_ADVANCE) as Basic_Salary,";

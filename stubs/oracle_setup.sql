@@ -15,3 +15,16 @@ CREATE OPERATOR oracle.!~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = oracl
 CREATE SCHEMA gardatroetllib;
 GRANT USAGE ON SCHEMA gardatroetllib TO PUBLIC;
 CREATE FUNCTION gardatroetllib.gettotalsettlement(oracle.date) RETURNS oracle.varchar2 LANGUAGE sql STABLE AS $$ SELECT CAST(pg_catalog.to_char(0, '9999999999999.00') AS oracle.varchar2) $$;
+
+-- Oracle's || takes NULL as empty text (NULL only when both sides are): orafce's varchar2 || by its switch, text by these
+DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET orafce.varchar2_null_safe_concat = on', current_database()); END $$;
+CREATE FUNCTION oracle.concat_null_empty(text, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE FUNCTION oracle.concat_null_empty(text, anynonarray) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE FUNCTION oracle.concat_null_empty(anynonarray, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
+CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = anynonarray, FUNCTION = oracle.concat_null_empty);
+CREATE OPERATOR oracle.|| (LEFTARG = anynonarray, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
+
+-- Oracle's ADD_MONTHS returns a DATE (so DATE - ADD_MONTHS(..) is days) and takes any number of months, truncated
+CREATE FUNCTION oracle.add_months(oracle.date, integer) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT CAST(oracle.add_months(CAST($1 AS pg_catalog.date), $2) + CAST($1 AS time) AS oracle.date) $$;
+CREATE FUNCTION oracle.add_months(oracle.date, numeric) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT oracle.add_months($1, CAST(trunc($2) AS integer)) $$;

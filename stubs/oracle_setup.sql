@@ -1,6 +1,7 @@
 -- Stand-in for the Oracle server's own rules that PostgreSQL with orafce lacks: implicit
 -- conversions and functions, made in the oracle schema, which every session of the stand-in
 -- searches first. Loaded by stubs/postgres.sh as the superuser, before sql/schema.sql.
+-- It also holds plain stand-ins for the site's database packages (GardaTroETLLIB).
 
 -- Oracle's TO_DATE of a DATE value: the date is made text in NLS_DATE_FORMAT, then read with the mask
 CREATE FUNCTION oracle.to_date(timestamp, text) RETURNS oracle.date
@@ -15,3 +16,28 @@ CREATE OPERATOR oracle.- (RIGHTARG = text, FUNCTION = oracle.negate_text);
 CREATE FUNCTION oracle.nvl(text, text) RETURNS oracle.varchar2 LANGUAGE sql IMMUTABLE
     AS $$SELECT CAST(coalesce($1, $2) AS oracle.varchar2)$$;
 
+-- Oracle converts a number given to a character function (LOWER) or to LIKE to text
+CREATE FUNCTION oracle.lower(numeric) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.lower(CAST($1 AS text)) $$;
+CREATE FUNCTION oracle.number_like(numeric, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT CAST($1 AS text) LIKE $2 $$;
+CREATE FUNCTION oracle.number_not_like(numeric, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT CAST($1 AS text) NOT LIKE $2 $$;
+CREATE OPERATOR oracle.~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = oracle.number_like);
+CREATE OPERATOR oracle.!~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = oracle.number_not_like);
+
+-- Plain stand-in for the site's database package GardaTroETLLIB: gettotalsettlement gives the
+-- day's total settlement as text; here it is always zero, in the format of the dashboard's totals
+CREATE SCHEMA gardatroetllib;
+GRANT USAGE ON SCHEMA gardatroetllib TO PUBLIC;
+CREATE FUNCTION gardatroetllib.gettotalsettlement(oracle.date) RETURNS oracle.varchar2 LANGUAGE sql STABLE AS $$ SELECT CAST(pg_catalog.to_char(0, '9999999999999.00') AS oracle.varchar2) $$;
+
+-- Oracle's || takes NULL as empty text (NULL only when both sides are): orafce's varchar2 || by its switch, text by these
+DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET orafce.varchar2_null_safe_concat = on', current_database()); END $$;
+CREATE FUNCTION oracle.concat_null_empty(text, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE FUNCTION oracle.concat_null_empty(text, anynonarray) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE FUNCTION oracle.concat_null_empty(anynonarray, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
+CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
+CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = anynonarray, FUNCTION = oracle.concat_null_empty);
+CREATE OPERATOR oracle.|| (LEFTARG = anynonarray, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
+
+-- Oracle's ADD_MONTHS returns a DATE (so DATE - ADD_MONTHS(..) is days) and takes any number of months, truncated
+CREATE FUNCTION oracle.add_months(oracle.date, integer) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT CAST(oracle.add_months(CAST($1 AS pg_catalog.date), $2) + CAST($1 AS time) AS oracle.date) $$;
+CREATE FUNCTION oracle.add_months(oracle.date, numeric) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT oracle.add_months($1, CAST(trunc($2) AS integer)) $$;

@@ -31,3 +31,19 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- ObligationTally (dashdetails.14.cs)
+CREATE TABLE dashboardmgmt_summary (
+    record_id numeric,
+    firmno varchar2(10),
+    transactiondt date,
+    recoverable varchar2(1),
+    source varchar2(10),
+    isclaim varchar2(1),
+    isinsurance varchar2(1),
+    obligation_source varchar2(10),
+    finaldestination varchar2(10),
+    recoverableincurrency numeric,
+    recoverableinusdollar numeric,
+    exrate numeric
+);

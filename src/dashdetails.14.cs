@@ -42,8 +42,8 @@ namespace mgmtdashboard
                     }
                     else
                     {
-                        lcWherec = "   UNION";
-                        lcWherec += " SELECT COUNT(aoblsowd.record_id) AS hit";
+                        lcWherec = "";
+                        lcWherec += " SELECT SUM(aoblsowd.hit) AS hit";
                         lcWherec += ",  aoblsowd.firmno AS firmno";
                         lcWherec += ", 'All' AS AWARD_ID";
                         lcWherec += ", SUM(aoblsowd.recoverableincurrency) AS recoverableincurrency";
@@ -64,10 +64,10 @@ namespace mgmtdashboard
                         lcWherec += " SELECT COUNT(record_id) AS hit";
                         lcWherec += ", firmno AS FIRMNO";
                         lcWherec += "  , SUM(recoverableincurrency) AS RECOVERABLEINCURRENCY";
-                        lcWherec += " , recoverableincurrency - recoverableincurrency AS NONRECOBLE_INCURRENCY";
+                        lcWherec += " , SUM(recoverableincurrency - recoverableincurrency) AS NONRECOBLE_INCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS TOTAL_INCURRENCY";
                         lcWherec += " , SUM(recoverableinusdollar) AS recoverableinusdollar";
-                        lcWherec += " ,  recoverableinusdollar- recoverableinusdollar AS NONRECOBLE_INUSDOLLAR";
+                        lcWherec += " ,  SUM(recoverableinusdollar- recoverableinusdollar) AS NONRECOBLE_INUSDOLLAR";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS TOTAL_INUSDOLLAR";
                         lcWherec += ", SUM(exrate) AS exrate";
                         lcWherec += " from dashboardmgmt_summary ";
@@ -100,14 +100,14 @@ namespace mgmtdashboard
                             lcWherec += "   AND finaldestination =  'ZZZZZ'";
                         }
                         lcWherec += " group by firmno ";
-                        lcWherec += " UNION";
+                        lcWherec += " UNION ALL";
                         lcWherec += " SELECT COUNT(record_id) AS hit";
                         lcWherec += ", firmno AS FIRMNO";
                         lcWherec += "  , SUM(recoverableincurrency) AS RECOVERABLEINCURRENCY";
-                        lcWherec += " , recoverableincurrency - recoverableincurrency AS NONRECOBLE_INCURRENCY";
+                        lcWherec += " , SUM(recoverableincurrency - recoverableincurrency) AS NONRECOBLE_INCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS TOTAL_INCURRENCY";
                         lcWherec += " , SUM(recoverableinusdollar) AS recoverableinusdollar";
-                        lcWherec += " ,  recoverableinusdollar- recoverableinusdollar AS NONRECOBLE_INUSDOLLAR";
+                        lcWherec += " ,  SUM(recoverableinusdollar- recoverableinusdollar) AS NONRECOBLE_INUSDOLLAR";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS TOTAL_INUSDOLLAR";
                         lcWherec += ", SUM(exrate) AS exrate";
                         lcWherec += " from dashboardmgmt_summary ";
@@ -131,13 +131,13 @@ namespace mgmtdashboard
                             lcWherec += "   AND finaldestination =  'ZZZZZ'";
                         }
                         lcWherec += " group by firmno ";
-                        lcWherec += " UNION";
+                        lcWherec += " UNION ALL";
                         lcWherec += " SELECT COUNT(record_id) AS hit";
                         lcWherec += ", firmno AS FIRMNO";
-                        lcWherec += " , recoverableincurrency - recoverableincurrency AS RECOVERABLEINCURRENCY";
+                        lcWherec += " , SUM(recoverableincurrency - recoverableincurrency) AS RECOVERABLEINCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS NONRECOBLE_INCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS TOTAL_INCURRENCY";
-                        lcWherec += ", recoverableinusdollar- recoverableinusdollar AS recoverableinusdollar";
+                        lcWherec += ", SUM(recoverableinusdollar- recoverableinusdollar) AS recoverableinusdollar";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS NONRECOBLE_INUSDOLLAR";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS TOTAL_INUSDOLLAR";
                         lcWherec += ", SUM(exrate) AS exrate";
@@ -162,13 +162,13 @@ namespace mgmtdashboard
                             lcWherec += "   AND finaldestination =  'ZZZZZ'";
                         }
                         lcWherec += " group by firmno ";
-                        lcWherec += " UNION";
+                        lcWherec += " UNION ALL";
                         lcWherec += " SELECT COUNT(record_id) AS hit";
                         lcWherec += ", firmno AS FIRMNO";
-                        lcWherec += " , recoverableincurrency - recoverableincurrency AS RECOVERABLEINCURRENCY";
+                        lcWherec += " , SUM(recoverableincurrency - recoverableincurrency) AS RECOVERABLEINCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS NONRECOBLE_INCURRENCY";
                         lcWherec += " , SUM(recoverableincurrency) AS TOTAL_INCURRENCY";
-                        lcWherec += ", recoverableinusdollar- recoverableinusdollar AS recoverableinusdollar";
+                        lcWherec += ", SUM(recoverableinusdollar- recoverableinusdollar) AS recoverableinusdollar";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS NONRECOBLE_INUSDOLLAR";
                         lcWherec += " ,  SUM(recoverableinusdollar) AS TOTAL_INUSDOLLAR";
                         lcWherec += ", SUM(exrate) AS exrate";

@@ -47,3 +47,142 @@ CREATE TABLE dashboardmgmt_summary (
     recoverableinusdollar numeric,
     exrate numeric
 );
+
+-- Top100payment, Top100receipt, Top100manualcredit, Clientopening (dashdetails.15.cs)
+CREATE TABLE acttransaction (
+    firmnumber numeric,
+    vouchernumber varchar2(20),
+    vouchertypecode varchar2(10),
+    moduleactcode varchar2(10),
+    chequenumber varchar2(20),
+    chequedate date,
+    chequeamount numeric,
+    portalcode varchar2(10),
+    narration varchar2(200),
+    drglcode varchar2(20),
+    drsubleglcode varchar2(20),
+    drsubleadjtype varchar2(10),
+    drccode varchar2(10),
+    drstationcode varchar2(10),
+    drbillnumber varchar2(20),
+    drbilldate date,
+    transactionyear numeric,
+    transactionmonth numeric,
+    voucheramount numeric,
+    receiptautonumber numeric,
+    vouchertime date,
+    financialyear numeric,
+    paymentmodecode varchar2(10),
+    receiptmodecode varchar2(10)
+);
+
+CREATE TABLE actglmaster (
+    firmnumber numeric,
+    glcode varchar2(20),
+    glname varchar2(100),
+    glgroupcode varchar2(20)
+);
+
+CREATE TABLE actglgroup (
+    firmnumber numeric,
+    glgroupcode varchar2(20),
+    glgroupname varchar2(100)
+);
+
+CREATE TABLE actsubleglmaster (
+    firmnumber numeric,
+    glcode varchar2(20),
+    subleglcode varchar2(20),
+    subleglname varchar2(100)
+);
+
+CREATE TABLE actcostcentermaster (
+    firmnumber numeric,
+    costcentercode varchar2(10),
+    costcentername varchar2(100)
+);
+
+CREATE TABLE actvouchertype (
+    firmnumber numeric,
+    vouchertypecode varchar2(10),
+    vmodulecode varchar2(10),
+    vouchertypename varchar2(100)
+);
+
+CREATE TABLE actportalmaster (
+    firmnumber numeric,
+    portalcode varchar2(10),
+    portalname varchar2(100)
+);
+
+CREATE TABLE stationmaster (
+    firmnumber numeric,
+    stationcode varchar2(10),
+    stationname varchar2(100),
+    parentstationcode varchar2(10),
+    isactive numeric
+);
+
+CREATE SCHEMA setup;
+
+CREATE TABLE setup.external_paymentmodes (
+    paymenttransmapcode varchar2(10),
+    active numeric
+);
+
+CREATE TABLE setup.external_receiptmodes (
+    receipttransmapcode varchar2(10),
+    active numeric
+);
+
+CREATE TABLE actsubleadjustment (
+    firmnumber numeric,
+    vouchernumber varchar2(20),
+    vouchertypecode varchar2(10),
+    moduleactcode varchar2(10),
+    chequenumber varchar2(20),
+    chequedate date,
+    portalcode varchar2(10),
+    narration varchar2(200),
+    drglcode varchar2(20),
+    drsubleglcode varchar2(20),
+    drsubleglamount numeric,
+    drccode varchar2(10),
+    crglcode varchar2(20),
+    crsubleglcode varchar2(20),
+    crsubleglamount numeric,
+    crccode varchar2(10),
+    sublactcode varchar2(20),
+    subbillnumber varchar2(20),
+    subbilldate date,
+    transactionyear numeric,
+    transactionmonth numeric,
+    vouchertime date,
+    financialyear numeric
+);
+
+CREATE TABLE actglsubleaccount (
+    firmnumber numeric,
+    glsubactcode varchar2(20),
+    actdetailname varchar2(100)
+);
+
+CREATE TABLE actsubleglbalance (
+    firmnumber numeric,
+    organizationonlytypecode varchar2(5),
+    transactiondate date,
+    sublcode varchar2(20),
+    subleglcode varchar2(20),
+    drglcode varchar2(20),
+    drsubleglcode varchar2(20),
+    partialadvance numeric,
+    cramount numeric,
+    dramount numeric,
+    droadjustment numeric,
+    procboopeningamount numeric,
+    droamount numeric
+);
+
+-- icnvl, a database function of the site: the number, or the default given when it is null
+CREATE FUNCTION icnvl(numeric, numeric) RETURNS numeric
+    AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;

@@ -281,22 +281,22 @@ namespace mgmtdashboard
                 // Both sides are added together, e.g. Cr 0 and Dr 750 give 750. The Dr and Cr
                 // amount columns and Voucheramount all hold this same sum.
                 lcsqlstring += "  Sl.Portalcode,p.Portalname,Sl.Narration,Sl.Drglcode,Gl.Glname drglname,sl.Drsubleglcode,(Sl.Crsubleglamount+Sl.DrsubleglAmount) DrsubleglAmount,sc.subleglname DRSUBLEGLNAME,";
-                lcsqlstring += "  Sl.Crglcode,gg.Glname crglname,sl.Crsubleglcode,(Sl.Drsubleglamount+Sl.Crsubleglamount) CrsubleglAmount,sc.subleglname CRSUBLEGLNAME,";
-                lcsqlstring += "  A.Drccode,Dc.Costcentername drcostcentername,A.Crccode,cs.Costcentername crcostcentername,Sl.Sublactcode SUBLACCOUNTCODE,su.Actdetailname SUBLACCOUNTNAME,Sl.Transactionyear,Sl.Transactionmonth,";
+                lcsqlstring += "  Sl.Crglcode,gg.Glname crglname,sl.Crsubleglcode,(Sl.Drsubleglamount+Sl.Crsubleglamount) CrsubleglAmount,cr.subleglname CRSUBLEGLNAME,";
+                lcsqlstring += "  Sl.Drccode,Dc.Costcentername drcostcentername,Sl.Crccode,cs.Costcentername crcostcentername,Sl.Sublactcode SUBLACCOUNTCODE,su.Actdetailname SUBLACCOUNTNAME,Sl.Transactionyear,Sl.Transactionmonth,";
                 lcsqlstring += "  (Sl.Crsubleglamount+Sl.DrsubleglAmount) Voucheramount,Sl.Subbillnumber Vbillnumber,sl.subbilldate Vbilldate";
                 // The voucher type join is an inner join here, so adjustment rows with no matching
                 // voucher type are dropped.
                 lcsqlstring += "  From Actsubleadjustment Sl  Inner Join Actvouchertype t On t.Firmnumber = sl.Firmnumber And t.Vouchertypecode = Sl.Vouchertypecode And t.Vmodulecode = Sl.Moduleactcode";
-                lcsqlstring += "  Left Join Actglgroup gg On Gg.Firmnumber = Sl.Firmnumber And Gg.Glgroupcode = Gl.Glgroupcode";
+                lcsqlstring += "  Left Join Actglmaster gl On gl.Firmnumber=sl.Firmnumber And Gl.Glcode = Sl.Drglcode";
+                lcsqlstring += "  Left Join Actglgroup cg On cg.Firmnumber = Sl.Firmnumber And cg.Glgroupcode = Gl.Glgroupcode";
                 lcsqlstring += "  Left Join Actglgroup Dg On Dg.Firmnumber = Sl.Firmnumber And Dg.Glgroupcode = Gl.Glgroupcode";
-                lcsqlstring += "  Left Join Actglmaster gl On gl.Firmnumber=sl.Firmnumber And Gl.Glcode = A.Drglcode";
                 lcsqlstring += "  Left Join Actglmaster Gg On Gg.Firmnumber = Sl.Firmnumber And Gg.Glcode = Sl.Crglcode";
-                lcsqlstring += "  Left Join Actsubleglmaster sc on sc.firmnumber = sl.firmnumber and sc.subleglcode = A.Drsubleglcode and sc.Glcode = Sl.Drglcode";
+                lcsqlstring += "  Left Join Actsubleglmaster sc on sc.firmnumber = sl.firmnumber and sc.subleglcode = Sl.Drsubleglcode and sc.Glcode = Sl.Drglcode";
+                lcsqlstring += "  Left Join Actsubleglmaster cr on cr.firmnumber = sl.firmnumber and cr.subleglcode = Sl.Crsubleglcode and cr.Glcode = Sl.Crglcode";
                 lcsqlstring += "  Left Join Actcostcentermaster Dc On Dc.Firmnumber = Sl.Firmnumber And Dc.Costcentercode = Sl.Drccode";
                 lcsqlstring += "  Left Join Actcostcentermaster cs On cs.Firmnumber = Sl.Firmnumber And cs.Costcentercode = Sl.Crccode";
                 lcsqlstring += "  Left Join Actglsubleaccount su On su.Firmnumber = sl.Firmnumber And Su.Glsubactcode = Sl.Sublactcode";
                 lcsqlstring += "  Left Join Actportalmaster p on p.firmnumber=sl.firmnumber  And  p.portalcode=sl.portalcode";
-                lcsqlstring += "  Inner Join Actglsubleaccount su On Su.Firmnumber = Sl.Firmnumber And Su.Glsubactcode = Sl.Sublactcode";
                 lcsqlstring = lcsqlstring + " Where Sl.Firmnumber = :firmnumber";
                 lcsqlstring = lcsqlstring + " And Trunc(Sl.Vouchertime) = :transactiondate";
                 lcsqlstring = lcsqlstring + " And Sl.Financialyear <= :financialyear";
@@ -426,7 +426,7 @@ namespace mgmtdashboard
                 {
                    if ( Conversion.Val( System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index)  > 0)
                     {
-                        errorlinenum = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        errorlinenum = (int)Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum.ToString();

@@ -186,3 +186,54 @@ CREATE TABLE actsubleglbalance (
 -- icnvl, a database function of the site: the number, or the default given when it is null
 CREATE FUNCTION icnvl(numeric, numeric) RETURNS numeric
     AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
+
+-- Clientdormant (dashdetails.16.cs), schema browse
+CREATE SCHEMA browse;
+
+CREATE TABLE browse.icsetup (
+    profileno varchar2(3),
+    corestclass varchar2(10)
+);
+
+CREATE TABLE browse.icclosedrepamts (
+    firmname varchar2(60),
+    firmnumber varchar2(10),
+    respcentername varchar2(60),
+    mngcentercode varchar2(10),
+    respbranchname varchar2(60),
+    branchnumber numeric,
+    arofficerabbrev varchar2(10),
+    accountno varchar2(20),
+    custname varchar2(60),
+    prodcode varchar2(10),
+    prodtype varchar2(10),
+    dormantyears numeric,
+    beforecurrm varchar2(1),
+    applydatetime date,
+    transdate date,
+    cbuno numeric,
+    numpassbook numeric,
+    adjcontaminateloan numeric,
+    adjprincipal numeric,
+    adjaccruedint numeric,
+    adjinterest numeric,
+    adjserviceincome numeric,
+    adjservicecharge numeric,
+    dormantprincipal numeric,
+    dormantinterest numeric,
+    exchrate numeric
+);
+
+CREATE TABLE browse.ictemprepamts (LIKE browse.icclosedrepamts);
+
+CREATE TABLE browse.icrawdata (
+    firmnumber varchar2(10),
+    accountno varchar2(20),
+    prodcode varchar2(10),
+    cbuno varchar2(20),
+    numpassbook varchar2(20)
+);
+
+CREATE TABLE browse.icpartreportamts (
+    accountno varchar2(20)
+);

@@ -20,7 +20,7 @@ namespace mgmtdashboard.Tests
         {
             Insert("dashboardmgmt_summary",
                 Obligation("1", "XX", 40m), Obligation("1", "SB", 40m),   // recoverable, the two branches' rows alike
-                Obligation("0", "XX", 25m), Obligation("0", "SB", 10m),
+                Obligation("0", "XX", 15m), Obligation("0", "XX", 10m), Obligation("0", "SB", 10m),
                 Obligation("1", "XX", 1m, tcFirm: "F2"), Obligation("1", "XX", 2m, tnDay: 14), Obligation("1", "XX", 3m, tcClaim: "F"),
                 Obligation("1", "XX", 4m, tcInsurance: "1"), Obligation("0", "SB", 5m, tcObligationsource: "REC"),
                 Obligation("0", "XX", 6m, tcDestination: "RXXXX"), Obligation("1", "SB", 7m, tcDestination: "YYYYY"));
@@ -29,14 +29,14 @@ namespace mgmtdashboard.Tests
 
             DataRow loRow = Assert.Single(loTable.Rows.Cast<DataRow>());
             Assert.Equal("All", loRow["award_id"]);
-            Assert.Equal(4m, loRow["hit"]);
+            Assert.Equal(5m, loRow["hit"]);
             Assert.Equal(80m, loRow["recoverableincurrency"]);
             Assert.Equal(35m, loRow["nonrecoble_incurrency"]);
             Assert.Equal(115m, loRow["total_incurrency"]);
             Assert.Equal(40m, loRow["recoverableinusdollar"]);
             Assert.Equal(17.5m, loRow["nonrecoble_inusdollar"]);
             Assert.Equal(57.5m, loRow["total_inusdollar"]);
-            Assert.Equal(8m, loRow["exrate"]);
+            Assert.Equal(10m, loRow["exrate"]);
         }
 
         [Fact]

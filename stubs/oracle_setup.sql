@@ -11,11 +11,6 @@ CREATE FUNCTION oracle.to_date(timestamp, text) RETURNS oracle.date
 CREATE FUNCTION oracle.negate_text(text) RETURNS numeric AS $$ SELECT -$1::numeric $$ LANGUAGE sql IMMUTABLE;
 CREATE OPERATOR oracle.- (RIGHTARG = text, FUNCTION = oracle.negate_text);
 
--- Oracle's NVL of character values (a VARCHAR2 or CHAR column with a text literal) gives VARCHAR2;
--- orafce's nvl overloads leave nvl(varchar2, unknown) and nvl(varchar2, NULL), from NVL(x, ''), ambiguous.
-CREATE FUNCTION oracle.nvl(text, text) RETURNS oracle.varchar2 LANGUAGE sql IMMUTABLE
-    AS $$SELECT CAST(coalesce($1, $2) AS oracle.varchar2)$$;
-
 -- Oracle converts a number given to a character function (LOWER) or to LIKE to text
 CREATE FUNCTION oracle.lower(numeric) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.lower(CAST($1 AS text)) $$;
 CREATE FUNCTION oracle.number_like(numeric, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT CAST($1 AS text) LIKE $2 $$;
@@ -41,3 +36,19 @@ CREATE OPERATOR oracle.|| (LEFTARG = anynonarray, RIGHTARG = text, FUNCTION = or
 -- Oracle's ADD_MONTHS returns a DATE (so DATE - ADD_MONTHS(..) is days) and takes any number of months, truncated
 CREATE FUNCTION oracle.add_months(oracle.date, integer) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT CAST(oracle.add_months(CAST($1 AS pg_catalog.date), $2) + CAST($1 AS time) AS oracle.date) $$;
 CREATE FUNCTION oracle.add_months(oracle.date, numeric) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT oracle.add_months($1, CAST(trunc($2) AS integer)) $$;
+
+-- Oracle's NVL of mixed types: the result takes the first argument's type and the second is
+-- converted to it (character first: character; number first: number; date first: date). Made
+-- over text, not varchar2, whose implicit casts to every type would make calls ambiguous.
+CREATE FUNCTION oracle.nvl(text, text) RETURNS text
+    AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
+CREATE FUNCTION oracle.nvl(text, numeric) RETURNS text
+    AS $$ SELECT coalesce($1, $2::text) $$ LANGUAGE sql IMMUTABLE;
+CREATE FUNCTION oracle.nvl(text, integer) RETURNS text
+    AS $$ SELECT coalesce($1, $2::text) $$ LANGUAGE sql IMMUTABLE;
+CREATE FUNCTION oracle.nvl(numeric, numeric) RETURNS numeric
+    AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
+CREATE FUNCTION oracle.nvl(numeric, text) RETURNS numeric
+    AS $$ SELECT coalesce($1, $2::numeric) $$ LANGUAGE sql IMMUTABLE;
+CREATE FUNCTION oracle.nvl(oracle.date, text) RETURNS oracle.date
+    AS $$ SELECT coalesce($1, $2::oracle.date) $$ LANGUAGE sql STABLE;

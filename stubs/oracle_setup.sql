@@ -12,3 +12,11 @@ CREATE OPERATOR oracle.= (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.c
 CREATE OPERATOR oracle.= (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_eq_char, COMMUTATOR = OPERATOR(oracle.=), NEGATOR = OPERATOR(oracle.<>));
 CREATE OPERATOR oracle.<> (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_ne_text, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));
 CREATE OPERATOR oracle.<> (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_ne_char, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));
+
+-- Oracle's TO_DATE of a DATE takes the date as text in NLS_DATE_FORMAT first (here DD/MM/YYYY,
+-- so the time of day is dropped)
+CREATE FUNCTION oracle.to_date(timestamp) RETURNS oracle.date AS $$ SELECT oracle.to_date(oracle.to_char($1)) $$ LANGUAGE sql STABLE STRICT;
+
+-- Oracle's NVL of character values gives a character value (orafce's varchar2 also converts to
+-- integer, bigint and numeric, so its own nvl overloads are ambiguous there)
+CREATE FUNCTION oracle.nvl(text, text) RETURNS text AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;

@@ -44,7 +44,7 @@ namespace mgmtdashboard
 				// These fixed rows from DUAL list every combination the dashboard shows. The outer
 				// join keeps a combination even when no data matches it, and its ntotalcount then
 				// comes back null.
-				lcStrsql += " SELECT 'MA' vBegindate, 'MG' vEnddate,'MH' vFromtransaction,'MI' vTotransaction FROM ";
+				lcStrsql += " SELECT x.*, ntotalcount FROM ( SELECT 'MA' vBegindate, 'MG' vEnddate,'MH' vFromtransaction,'MI' vTotransaction FROM ";
 				lcStrsql += " DUAL UNION ";
 				lcStrsql += " SELECT 'MB' vBegindate, 'MG' vEnddate,'MA' vFromtransaction,'MC' vTotransaction FROM ";
 				lcStrsql += " DUAL UNION ";
@@ -190,9 +190,9 @@ namespace mgmtdashboard
 					
 				lcStrsql = string.Empty;
 				
-				lcStrsql += " SELECT 'MJ' vBegindate, 'MK' vEnddate,'MH' vTotransaction FROM ";
+				lcStrsql += " SELECT x.*, ntotalcount FROM ( SELECT 'MJ' vBegindate, 'MK' vEnddate,'MH' vTotransaction FROM ";
 				lcStrsql += " DUAL UNION ";
-				lcStrsql += " SELECT 'MK' vEnddate,'MI' vTotransaction FROM ";
+				lcStrsql += " SELECT 'MK','MK' vEnddate,'MI' vTotransaction FROM ";
 				lcStrsql += " DUAL ) x ";
 				lcStrsql += " LEFT OUTER JOIN ";
 				lcStrsql += " ( SELECT vBegindate, vEnddate, vTotransaction, COUNT(nSchedno) ntotalcount FROM ";

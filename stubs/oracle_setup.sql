@@ -3,9 +3,12 @@
 -- searches first. Loaded by stubs/postgres.sh as the superuser, before sql/schema.sql.
 -- It also holds plain stand-ins for the site's database packages (GardaTroETLLIB).
 
--- Oracle's TO_DATE of a DATE value: the date is made text in NLS_DATE_FORMAT, then read with the mask
+-- Oracle's TO_DATE of a DATE value: the date is made text in NLS_DATE_FORMAT (DD/MM/YYYY, so the
+-- time of day is dropped), then read with the mask, or with that format when none is given
 CREATE FUNCTION oracle.to_date(timestamp, text) RETURNS oracle.date
     AS $$ SELECT oracle.to_date(oracle.to_char($1), $2) $$ LANGUAGE sql STABLE;
+CREATE FUNCTION oracle.to_date(timestamp) RETURNS oracle.date
+    AS $$ SELECT oracle.to_date(oracle.to_char($1)) $$ LANGUAGE sql STABLE STRICT;
 
 -- Oracle's unary minus of character data: the text is converted to a number first
 CREATE FUNCTION oracle.negate_text(text) RETURNS numeric AS $$ SELECT -$1::numeric $$ LANGUAGE sql IMMUTABLE;
@@ -52,3 +55,14 @@ CREATE FUNCTION oracle.nvl(numeric, text) RETURNS numeric
     AS $$ SELECT coalesce($1, $2::numeric) $$ LANGUAGE sql IMMUTABLE;
 CREATE FUNCTION oracle.nvl(oracle.date, text) RETURNS oracle.date
     AS $$ SELECT coalesce($1, $2::oracle.date) $$ LANGUAGE sql STABLE;
+
+-- Oracle compares a CHAR with a VARCHAR2 by nonpadded semantics: the CHAR value keeps its trailing
+-- blanks (PostgreSQL's cast of bpchar to text drops them; concat keeps them)
+CREATE FUNCTION oracle.char_eq_text(bpchar, text) RETURNS boolean AS $$ SELECT concat($1) = $2 $$ LANGUAGE sql STABLE STRICT;
+CREATE FUNCTION oracle.text_eq_char(text, bpchar) RETURNS boolean AS $$ SELECT $1 = concat($2) $$ LANGUAGE sql STABLE STRICT;
+CREATE FUNCTION oracle.char_ne_text(bpchar, text) RETURNS boolean AS $$ SELECT concat($1) <> $2 $$ LANGUAGE sql STABLE STRICT;
+CREATE FUNCTION oracle.text_ne_char(text, bpchar) RETURNS boolean AS $$ SELECT $1 <> concat($2) $$ LANGUAGE sql STABLE STRICT;
+CREATE OPERATOR oracle.= (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_eq_text, COMMUTATOR = OPERATOR(oracle.=), NEGATOR = OPERATOR(oracle.<>));
+CREATE OPERATOR oracle.= (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_eq_char, COMMUTATOR = OPERATOR(oracle.=), NEGATOR = OPERATOR(oracle.<>));
+CREATE OPERATOR oracle.<> (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_ne_text, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));
+CREATE OPERATOR oracle.<> (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_ne_char, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));

@@ -31,3 +31,38 @@ CREATE TABLE ldpayterm (
     payterm_earlydiscper numeric,
     payterm_paicode varchar2(2)
 );
+
+-- ProductMarkup, SourceMarkup (dashdetails.5.cs)
+CREATE TABLE chcls01 (
+    pa$sysid numeric,
+    pa$desc varchar2(60),
+    pa$firno varchar2(10),
+    pa$dept varchar2(20),
+    pa$baseamt numeric,
+    pa$percamt numeric,
+    pa$minamt numeric,
+    pa$maxamt numeric,
+    pa$currencycode varchar2(3),
+    pa$saccode varchar2(20),
+    pa$amttype varchar2(1),
+    pa$delflag varchar2(1),
+    pa$datecreated date,
+    pa$dateupdate date,
+    pa$is_directmarkup varchar2(1)
+);
+
+CREATE TABLE aracs01 (
+    ar$firno varchar2(10),
+    ar$desc varchar2(60),
+    ar$amount numeric,
+    ar$delflag varchar2(1)
+);
+
+CREATE TABLE aracs03 (
+    ar$firno varchar2(10),
+    ar$processor varchar2(60),
+    ar$transdate date,
+    ar$total numeric,
+    ar$invtotal numeric
+);
+

@@ -66,3 +66,22 @@ CREATE TABLE aracs03 (
     ar$invtotal numeric
 );
 
+-- Stampdifference (DashDetails.6.cs)
+CREATE SCHEMA reportbiz;
+
+CREATE TABLE reportbiz.dashd_transactiondetails (
+    loan_number varchar2(20),
+    transactiondate date,
+    rate_lock_date date,
+    trakeratestamping date,
+    tila_apr numeric,
+    total_loan_amount numeric,
+    document_type varchar2(20),
+    sla_status varchar2(10),
+    current_warehouse_or_ga_status varchar2(40),
+    docimagedecision varchar2(40),
+    current_processor_fullname varchar2(60),
+    loan_originator_fullname varchar2(60),
+    originator_type varchar2(20)
+);
+

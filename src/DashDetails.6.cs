@@ -51,7 +51,7 @@ namespace mgmtdashboard
                 // from this first branch's aliases. UNION also drops rows repeated across
                 // branches, so a loan shows once only when all twelve values match. A null
                 // TRAKERATESTAMPING fails the < test and gets the ELSE label.
-                lcQuery += " select case when TRAKERATESTAMPING  < to_date('2023-04-01','YYYY-mm-dd') then 'Before Lo901' else 'After Loan901' end as STAMPING_POINT";
+                lcQuery += " select case when TRAKERATESTAMPING  < to_date('2023-04-01','YYYY-mm-dd') then 'Before Loan901' else 'After Loan901' end as STAMPING_POINT";
                 lcQuery += " ,rate_lock_date as RATE_LOCK_DATE";
                 lcQuery += " ,loan_number as LOAN_NUMBER";
                 lcQuery += " ,TILA_APR  as TILA_APR  ";

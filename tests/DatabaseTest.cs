@@ -25,7 +25,7 @@ namespace mgmtdashboard.Tests
         {
             ldclasslibrary loLdcommon = Connect(null);
             var loTables = new DataTable();
-            using (var loAdapter = new OracleDataAdapter("select schemaname || '.' || tablename from pg_tables where schemaname in ('public', 'browse')", loLdcommon.gcConn))
+            using (var loAdapter = new OracleDataAdapter("select schemaname || '.' || tablename from pg_tables where schemaname in ('public', 'browse', 'reportbiz')", loLdcommon.gcConn))
                 loAdapter.Fill(loTables);
             if (loTables.Rows.Count > 0)
                 Execute(loLdcommon, "truncate table " + string.Join(", ", loTables.Rows.Cast<DataRow>().Select(r => (string)r[0])));

@@ -52,8 +52,8 @@ namespace mgmtdashboard
 
                 // The first branch fixes the result's column names and count: 27 columns. Every
                 // later branch must return the same number of columns in the same order and with
-                // compatible types. The later branches put empty or blank literals where this
-                // branch computes figures.
+                // compatible types. The later branches put nulls where this branch computes
+                // figures.
                 lcSqlstatement = lcSqlstatement + " select distinct Coa_Manifesta,Current_System System,Coa_Hocode,Coa_Podate  PO_Date, Coa_Itemcode ,Coa_Gssize GSSize,Coa_Gscolorway GSColorway,Coa_Ponumber,Coa_Polinenumber ,Coa_Desc,Coa_Freight,Coa_Gss ,prd_id,";
                 lcSqlstatement = lcSqlstatement + " Coa_Brgr,Coa_Dept,Coa_Secoldesc,";
 
@@ -63,7 +63,7 @@ namespace mgmtdashboard
                 // into null, and the CASE turns a zero count into null, so there is no division by
                 // zero. For example, values 3, 4 and 5 give 12/3 = 4.00, while values 3 and 4 over
                 // 3 pairs give 7/3 = 2.33.
-                lcSqlstatement = lcSqlstatement + " (select round(decode(sum(OD),0,null,sum(od))/case when count(od)=0 then null else count(od) end,2) sumod from (select distinct orig_din,ORD_DATE from mv_do_basic_with_status where (SO_STATUS Is Null Or SO_STATUS ='BOOK') and level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto and Ord_Date In (select Max(Ord_Date) from mv_do_basic_with_status where  level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto ) and orig_din Not In  (select Orig_din from mv_do_basic_with_status where rec_status='CA' and (SO_STATUS Is  Null Or SO_STATUS ='BOOK') and level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto and Ord_Date  In (select Max(Ord_Date) from mv_do_basic_with_status where level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto )))) OD,";
+                lcSqlstatement = lcSqlstatement + " (select round(decode(sum(OD),0,null,sum(od))/case when count(od)=0 then null else count(od) end,2) sumod from (select distinct orig_din,ORD_DATE,OD from mv_do_basic_with_status where (SO_STATUS Is Null Or SO_STATUS ='BOOK') and level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto and Ord_Date In (select Max(Ord_Date) from mv_do_basic_with_status where  level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto ) and orig_din Not In  (select Orig_din from mv_do_basic_with_status where rec_status='CA' and (SO_STATUS Is  Null Or SO_STATUS ='BOOK') and level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto and Ord_Date  In (select Max(Ord_Date) from mv_do_basic_with_status where level_no= A_status and Sales_Unit=Orig_key1 and Soldto_Num=Org_Soldto and Ship_To=org_shipto )))) OD,";
 
                 // Unlike OD, this count does not drop CA records. dinnum can therefore be larger
                 // than the number of pairs averaged in OD.
@@ -128,7 +128,7 @@ namespace mgmtdashboard
                 // takes items present in it, but only for the listed groups or a SOC section.
                 lcSqlstatement = lcSqlstatement + "  and Coa_Itemcode Not In (select distinct lafip1_itemcode from tablinafall where lafip1_firmcode='20GG' and lafip1_printfilename is Not Null and lafip1_trxtype In ('LAFPD','LAFBULKD','LAFACCD'))";
 
-                lcSqlstatement = lcSqlstatement + "  group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta";
+                lcSqlstatement = lcSqlstatement + "  group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta,Coa_Gss";
 
 
 
@@ -145,30 +145,30 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " select distinct Coa_Manifesta,Current_System System,Coa_Hocode,Coa_Podate  PO_Date,Coa_Itemcode ,Coa_Gssize GSSize,Coa_Gscolorway GSColorway,Coa_Ponumber,Coa_Polinenumber ,Coa_Desc,Coa_Freight,Coa_Gss ,prd_id,";
                 lcSqlstatement = lcSqlstatement + " Coa_Brgr,Coa_Dept,Coa_Secoldesc,";
 
-                lcSqlstatement = lcSqlstatement + " ' ' OD,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
 
-                lcSqlstatement = lcSqlstatement + " ''  as dinnum,";
+                lcSqlstatement = lcSqlstatement + " null  as dinnum,";
 
-                lcSqlstatement = lcSqlstatement + " '' as nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " ''  as nod_as_on_bly,";
-
-
-
-                lcSqlstatement = lcSqlstatement + "'' as Ord_date_as_on,";
-
-                lcSqlstatement = lcSqlstatement + "'' Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null  as nod_as_on_bly,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " ' ' as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + "null as Ord_date_as_on,";
 
-
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-
+                lcSqlstatement = lcSqlstatement + "null Ordatelastweek,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+
+
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
 
 
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,SUM (Colorbal_Qty) Colorbal_Qty";
@@ -185,7 +185,7 @@ namespace mgmtdashboard
 
                 lcSqlstatement = lcSqlstatement + "  and (Coa_Brgr In ('ACCESSORIES','TOPS','WOVENS','OTHERS ') or Coa_Secoldesc Like '%SOC%') ";
 
-                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta";
+                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta,Coa_Gss";
 
 
 
@@ -195,30 +195,30 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " select distinct Coa_Manifesta,Current_System System,Coa_Hocode,Coa_Podate  PO_Date,Coa_Itemcode ,Coa_Gssize GSSize,Coa_Gscolorway GSColorway,Coa_Ponumber,Coa_Polinenumber ,Coa_Desc,Coa_Freight,Coa_Gss ,prd_id,";
                 lcSqlstatement = lcSqlstatement + " Coa_Brgr,Coa_Dept,Coa_Secoldesc,";
 
-                lcSqlstatement = lcSqlstatement + " ' ' OD,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
 
-                lcSqlstatement = lcSqlstatement + " ''  as dinnum,";
+                lcSqlstatement = lcSqlstatement + " null  as dinnum,";
 
-                lcSqlstatement = lcSqlstatement + " '' as nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " ''  as nod_as_on_bly,";
-
-
-
-                lcSqlstatement = lcSqlstatement + "'' as Ord_date_as_on,";
-
-                lcSqlstatement = lcSqlstatement + "'' Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null  as nod_as_on_bly,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " ' ' as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + "null as Ord_date_as_on,";
 
-
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-
+                lcSqlstatement = lcSqlstatement + "null Ordatelastweek,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+
+
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
 
 
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,SUM (Colorbal_Qty) Colorbal_Qty";
@@ -237,7 +237,7 @@ namespace mgmtdashboard
 
                 lcSqlstatement = lcSqlstatement + "  and Coa_Secoldesc Like '%BULK%' ";
 
-                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta";
+                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta,Coa_Gss";
 
 
 
@@ -251,30 +251,30 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " select distinct Coa_Manifesta,Current_System System,Coa_Hocode,Coa_Podate  PO_Date,Coa_Itemcode ,Coa_Gssize GSSize,Coa_Gscolorway GSColorway,Coa_Ponumber,Coa_Polinenumber ,Coa_Desc,Coa_Freight,Coa_Gss ,prd_id,";
                 lcSqlstatement = lcSqlstatement + " Coa_Brgr,Coa_Dept,Coa_Secoldesc,";
 
-                lcSqlstatement = lcSqlstatement + " ' ' OD,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
 
-                lcSqlstatement = lcSqlstatement + " ''  as dinnum,";
+                lcSqlstatement = lcSqlstatement + " null  as dinnum,";
 
-                lcSqlstatement = lcSqlstatement + " '' as nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " ''  as nod_as_on_bly,";
-
-
-
-                lcSqlstatement = lcSqlstatement + "'' as Ord_date_as_on,";
-
-                lcSqlstatement = lcSqlstatement + "'' Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null  as nod_as_on_bly,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " ' ' as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + "null as Ord_date_as_on,";
 
-
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-
+                lcSqlstatement = lcSqlstatement + "null Ordatelastweek,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+
+
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
 
 
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,SUM (Colorbal_Qty) Colorbal_Qty";
@@ -291,7 +291,7 @@ namespace mgmtdashboard
 
                 lcSqlstatement = lcSqlstatement + "  and Coa_Secoldesc Not Like '%BULK%' and Coa_Itemcode In (Select Distinct Itemcode From    MIS_SALES_SOR Where MAINTYPE='PRIM' and subtype='PRINT') ";
 
-                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta";
+                lcSqlstatement = lcSqlstatement + " group by  prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,A_status,Current_system,Coa_Manifesta,Coa_Gss";
 
 
 
@@ -307,30 +307,30 @@ namespace mgmtdashboard
                 // through the catch.
                 lcSqlstatement = lcSqlstatement + " (Select SOR_NEW_BRGR from MIS_SALES_SOR where ITEMCODE=Coa_Itemcode) brgr,(Select SOR_NEW_DEPT from MIS_SALES_SOR where ITEMCODE=Coa_Itemcode) Dept,(Select SOR_NEW_MYNTRA_SEC from MIS_SALES_SOR where ITEMCODE=Coa_Itemcode) Secoldesc,";
 
-                lcSqlstatement = lcSqlstatement + " ' ' OD,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
 
-                lcSqlstatement = lcSqlstatement + " ''  as dinnum,";
+                lcSqlstatement = lcSqlstatement + " null  as dinnum,";
 
-                lcSqlstatement = lcSqlstatement + " '' as nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " ''  as nod_as_on_bly,";
-
-
-
-                lcSqlstatement = lcSqlstatement + "'' as Ord_date_as_on,";
-
-                lcSqlstatement = lcSqlstatement + "'' Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null  as nod_as_on_bly,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " ' ' as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + "null as Ord_date_as_on,";
 
-
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-
+                lcSqlstatement = lcSqlstatement + "null Ordatelastweek,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+
+
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
 
 
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,SUM (Colorbal_Qty) Colorbal_Qty";
@@ -359,35 +359,35 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " union all";
 
                 lcSqlstatement = lcSqlstatement + " select distinct Coa_Manifesta,Current_System System,Coa_Hocode,Coa_Podate  PO_Date,Coa_Itemcode ,Coa_Gssize GSSize,Coa_Gscolorway GSColorway,Coa_Ponumber,Coa_Polinenumber ,Coa_Desc,Coa_Freight,Coa_Gss,prd_id,";
-                lcSqlstatement = lcSqlstatement + " sor_main,sor_sub,sor_mainstyle";
+                lcSqlstatement = lcSqlstatement + " s.sor_main,s.sor_sub,s.sor_mainstyle";
 
 
                 lcSqlstatement = lcSqlstatement + " , ";
 
-                lcSqlstatement = lcSqlstatement + " ' ' OD,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
 
-                lcSqlstatement = lcSqlstatement + " ''  as dinnum,";
+                lcSqlstatement = lcSqlstatement + " null  as dinnum,";
 
-                lcSqlstatement = lcSqlstatement + " '' as nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " ''  as nod_as_on_bly,";
-
-
-
-                lcSqlstatement = lcSqlstatement + "'' as Ord_date_as_on,";
-
-                lcSqlstatement = lcSqlstatement + "'' Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null  as nod_as_on_bly,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " ' ' as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + "null as Ord_date_as_on,";
 
-
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-
+                lcSqlstatement = lcSqlstatement + "null Ordatelastweek,";
 
 
 
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+
+
+
+
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
 
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,SUM (Colorbal_Qty) Colorbal_Qty";
 
@@ -395,7 +395,7 @@ namespace mgmtdashboard
 
                 // With a LEFT JOIN, items with no MIS_SALES_SOR row are kept, and their sor_main,
                 // sor_sub and sor_mainstyle are null.
-                lcSqlstatement = lcSqlstatement + " from mv_do_basic_with_status a left join MIS_SALES_SOR on a.Coa_Freight=999 and MIS_SALES_SOR.itemcode=a.coa_itemcode  where a.Coa_Freight=999 and coa_hofirm=:pfirm ";
+                lcSqlstatement = lcSqlstatement + " from mv_do_basic_with_status a left join MIS_SALES_SOR s on a.Coa_Freight=999 and s.itemcode=a.coa_itemcode  where a.Coa_Freight=999 and coa_hofirm=:pfirm ";
 
                 lcSqlstatement = lcSqlstatement + "and (a.Current_System='GT' or a.Current_System='PL') and  a.a_status !=5 and a.orig_custitemcode is not null";
 
@@ -405,7 +405,7 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + "  and Coa_Itemcode Not In (select distinct lafip1_itemcode from tablinafall where lafip1_firmcode='20GG' and lafip1_printfilename is Not Null and lafip1_trxtype In ('LAFPD','LAFBULKD','LAFACCD'))";
 
 
-                lcSqlstatement = lcSqlstatement + " group by prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,SOR_NEW_BRGR,SOR_NEW_DEPT,SOR_NEW_MYNTRA_SEC,SOR_MAIN,SOR_SUB,SOR_MAINSTYLE,A_status,Current_system,Coa_Manifesta";
+                lcSqlstatement = lcSqlstatement + " group by prd_id,Coa_Hocode,Coa_Itemcode,Coa_Ponumber,Coa_Gssize,Coa_Gscolorway,Coa_Polinenumber,Coa_Podate,Coa_Freight,Coa_Desc,Coa_Brgr,Coa_Dept,Coa_Secoldesc,SOR_NEW_BRGR,SOR_NEW_DEPT,SOR_NEW_MYNTRA_SEC,s.SOR_MAIN,s.SOR_SUB,s.SOR_MAINSTYLE,A_status,Current_system,Coa_Manifesta,Coa_Gss";
 
 
 
@@ -433,15 +433,15 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " PRDHIER0_BARCODE brgr,";
                 lcSqlstatement = lcSqlstatement + " PRDHIER1_OFFER Dept,";
                 lcSqlstatement = lcSqlstatement + " PRDHIER2_PMIX Secoldesc,";
-                lcSqlstatement = lcSqlstatement + " '' OD,";
-                lcSqlstatement = lcSqlstatement + " '' dinnum,";
-                lcSqlstatement = lcSqlstatement + " '' nod_as_on_ooh,";
-                lcSqlstatement = lcSqlstatement + " '' nod_as_on_bly,";
-                lcSqlstatement = lcSqlstatement + " '' Ord_date_as_on,";
-                lcSqlstatement = lcSqlstatement + " '' Ordatelastweek,";
-                lcSqlstatement = lcSqlstatement + " '' as_DO_SO,";
-                lcSqlstatement = lcSqlstatement + " '' as_Delivered,";
-                lcSqlstatement = lcSqlstatement + " '' as_Pending,";
+                lcSqlstatement = lcSqlstatement + " null OD,";
+                lcSqlstatement = lcSqlstatement + " null dinnum,";
+                lcSqlstatement = lcSqlstatement + " null nod_as_on_ooh,";
+                lcSqlstatement = lcSqlstatement + " null nod_as_on_bly,";
+                lcSqlstatement = lcSqlstatement + " null Ord_date_as_on,";
+                lcSqlstatement = lcSqlstatement + " null Ordatelastweek,";
+                lcSqlstatement = lcSqlstatement + " null as_DO_SO,";
+                lcSqlstatement = lcSqlstatement + " null as_Delivered,";
+                lcSqlstatement = lcSqlstatement + " null as_Pending,";
                 lcSqlstatement = lcSqlstatement + " SUM (Hoc_Totalqty) Hoc_Totalqty,";
                 lcSqlstatement = lcSqlstatement + " SUM (Colorbal_Qty) Colorbal_Qty";
                 lcSqlstatement = lcSqlstatement + " FROM mv_do_basic_with_status a";
@@ -469,7 +469,7 @@ namespace mgmtdashboard
                 lcSqlstatement = lcSqlstatement + " AND lafip1_printfilename Is Not NULL";
                 lcSqlstatement = lcSqlstatement + " AND lafip1_trxtype IN ('LAFPD','LAFBULKD','LAFACCD'))";
                 lcSqlstatement = lcSqlstatement + "    and PRDHIER1_OFFER != 'INTIMATE'";
-                lcSqlstatement = lcSqlstatement + " GROUP BY elx_prd_id,";
+                lcSqlstatement = lcSqlstatement + " GROUP BY prd_id,Coa_Gss,";
                 lcSqlstatement = lcSqlstatement + "         Coa_Hocode,";
                 lcSqlstatement = lcSqlstatement + "         Coa_Itemcode,";
                 lcSqlstatement = lcSqlstatement + "         Coa_Ponumber,";

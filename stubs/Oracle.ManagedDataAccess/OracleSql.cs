@@ -293,6 +293,9 @@ namespace Oracle.ManagedDataAccess.Client
                 }
             }
 
+            List<List<Node>> loLeaves = Split(toNodes, n => SetOperators.Any(n.Is));
+            if (loLeaves.Count > 1) loLeaves.ForEach(TypelessNulls);
+
             // each SELECT of a UNION, INTERSECT or MINUS is rewritten on its own
             var loResult = new List<Node>();
             var loSegment = new List<Node>();
@@ -313,6 +316,32 @@ namespace Oracle.ManagedDataAccess.Client
                 if (loResult[i].Is("rownum")) loResult[i] = Raw("row_number() over ()");
             toNodes.Clear();
             toNodes.AddRange(loResult);
+        }
+
+        /// <summary>
+        /// A NULL item of a SELECT DISTINCT in a set operation has no type of its own in Oracle,
+        /// where PostgreSQL makes it text for the DISTINCT; the DISTINCT is taken on the other
+        /// items' positions instead, the same rows since NULL is alike in every row.
+        /// </summary>
+        private static void TypelessNulls(List<Node> toNodes)
+        {
+            int lnSelect = NextSignificant(toNodes, 0);
+            if (lnSelect >= 0 && toNodes[lnSelect].Is("ALL")) lnSelect = NextSignificant(toNodes, lnSelect + 1);
+            int lnDistinct = lnSelect < 0 || !toNodes[lnSelect].Is("SELECT") ? -1 : NextSignificant(toNodes, lnSelect + 1);
+            if (lnDistinct < 0 || !toNodes[lnDistinct].Is("DISTINCT")) return;
+            int lnFrom = toNodes.FindIndex(lnDistinct, n => n.Is("FROM"));
+            if (lnFrom < 0) return;
+            List<List<Node>> loItems = Split(toNodes.GetRange(lnDistinct + 1, lnFrom - lnDistinct - 1), n => n.IsSymbol(","));
+            var loKept = new List<int>();
+            for (int i = 0; i < loItems.Count; i++)
+            {
+                List<Node> loTerms = Trimmed(loItems[i]);
+                // NULL, NULL alias or NULL AS alias
+                if (!(loTerms.Count > 0 && loTerms.Count <= 3 && loTerms[0].Is("NULL") && loTerms.All(n => n.Kind == Kind.Word || n.Kind == Kind.Quoted)))
+                    loKept.Add(i + 1);
+            }
+            if (loKept.Count > 0 && loKept.Count < loItems.Count)
+                toNodes[lnDistinct].Text = "DISTINCT ON (" + string.Join(",", loKept) + ")";
         }
 
         /// <summary>decode(e, s1, r1, ..., d) as CASE; like Oracle, NULL matches NULL.</summary>

@@ -247,22 +247,8 @@ CREATE TABLE ldemployee (
     fax varchar2(40)
 );
 
-CREATE TABLE ldtmploy (
-    firm_number varchar2(20),
-    emp_no varchar2(20),
-    f_name varchar2(100),
-    category numeric,
-    nationality varchar2(40),
-    doj date,
-    doj_company date,
-    report_date date,
-    organisation_code varchar2(10),
-    inventorychangedate date,
-    ard varchar2(20),
-    prl_number varchar2(20),
-    payroll_code varchar2(10),
-    fax varchar2(40)
-);
+-- ldtmploy holds staff in the same form as ldemployee
+CREATE TABLE ldtmploy (LIKE ldemployee);
 
 CREATE TABLE ldcodemaster (
     chr_codetype varchar2(10),

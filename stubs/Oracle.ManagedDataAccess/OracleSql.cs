@@ -293,23 +293,32 @@ namespace Oracle.ManagedDataAccess.Client
                 }
             }
 
-            List<List<Node>> loLeaves = Split(toNodes, n => SetOperators.Any(n.Is));
-            if (loLeaves.Count > 1) loLeaves.ForEach(TypelessNulls);
-
-            // each SELECT of a UNION, INTERSECT or MINUS is rewritten on its own
-            var loResult = new List<Node>();
-            var loSegment = new List<Node>();
+            // each SELECT of a UNION [ALL], INTERSECT or MINUS is rewritten on its own
+            var loSegments = new List<List<Node>> { new List<Node>() };
+            var loOperators = new List<List<Node>>();
             foreach (Node loNode in toNodes)
             {
+                List<Node> loSegment = loSegments[loSegments.Count - 1];
                 if (SetOperators.Any(loNode.Is))
                 {
-                    loResult.AddRange(RewriteSelect(loSegment, ref tnViews));
-                    loResult.Add(loNode);
-                    loSegment = new List<Node>();
+                    loOperators.Add(new List<Node> { loNode });
+                    loSegments.Add(new List<Node>());
+                }
+                else if (loNode.Is("ALL") && loSegment.All(n => n.Kind == Kind.Space) && loOperators.Count > 0)
+                {
+                    loOperators[loOperators.Count - 1].AddRange(loSegment);
+                    loOperators[loOperators.Count - 1].Add(loNode);
+                    loSegment.Clear();
                 }
                 else loSegment.Add(loNode);
             }
-            loResult.AddRange(RewriteSelect(loSegment, ref tnViews));
+            if (loSegments.Count > 1) loSegments.ForEach(TypelessNulls);
+            var loResult = new List<Node>();
+            for (int i = 0; i < loSegments.Count; i++)
+            {
+                if (i > 0) loResult.AddRange(loOperators[i - 1]);
+                loResult.AddRange(RewriteSelect(loSegments[i], ref tnViews));
+            }
 
             // rownum anywhere else numbers the rows as they come
             for (int i = 0; i < loResult.Count; i++)
@@ -326,7 +335,6 @@ namespace Oracle.ManagedDataAccess.Client
         private static void TypelessNulls(List<Node> toNodes)
         {
             int lnSelect = NextSignificant(toNodes, 0);
-            if (lnSelect >= 0 && toNodes[lnSelect].Is("ALL")) lnSelect = NextSignificant(toNodes, lnSelect + 1);
             int lnDistinct = lnSelect < 0 || !toNodes[lnSelect].Is("SELECT") ? -1 : NextSignificant(toNodes, lnSelect + 1);
             if (lnDistinct < 0 || !toNodes[lnDistinct].Is("DISTINCT")) return;
             int lnFrom = toNodes.FindIndex(lnDistinct, n => n.Is("FROM"));
@@ -379,8 +387,6 @@ namespace Oracle.ManagedDataAccess.Client
         private static List<Node> RewriteSelect(List<Node> toNodes, ref int tnViews)
         {
             int lnFirst = NextSignificant(toNodes, 0);
-            // the branch after UNION ALL starts with its ALL
-            if (lnFirst >= 0 && toNodes[lnFirst].Is("ALL")) lnFirst = NextSignificant(toNodes, lnFirst + 1);
             if (lnFirst < 0 || !toNodes[lnFirst].Is("SELECT")) return toNodes;
             int lnFrom = toNodes.FindIndex(n => n.Is("FROM"));
             if (lnFrom < 0) return toNodes;

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using Ldcommon;
-using Oracle.ManagedDataAccess.Client;
 using Xunit;
 
 namespace mgmtdashboard.Tests
@@ -25,20 +23,7 @@ namespace mgmtdashboard.Tests
         }
 
         // Insert for these tables, whose columns are named pa$... and ar$...: a property pa_x fills pa$x
-        private static new void Insert(string tcTable, params object[] toRows)
-        {
-            ldclasslibrary loLdcommon = Connect(null);
-            foreach (object loRow in toRows)
-            {
-                var loColumns = loRow.GetType().GetProperties();
-                var loCommand = new OracleCommand("insert into " + tcTable + " (" + string.Join(", ", loColumns.Select(c => c.Name.Substring(0, 2) + "$" + c.Name.Substring(3)))
-                    + ") values (" + string.Join(", ", loColumns.Select(c => ":" + c.Name)) + ")", loLdcommon.gcConn) { BindByName = true };
-                foreach (var loColumn in loColumns)
-                    loCommand.Parameters.Add(new OracleParameter(loColumn.Name, loColumn.GetValue(loRow) ?? DBNull.Value));
-                loCommand.ExecuteNonQuery();
-            }
-            loLdcommon.gcConn.Dispose();
-        }
+        private static new void Insert(string tcTable, params object[] toRows) => DatabaseTest.Insert(tcTable, c => c.Substring(0, 2) + "$" + c.Substring(3), toRows);
 
         [Fact]
         public void ProductMarkupGivesEachDirectMarkupItsBaseAmountByTypeAndTheDaysSums()

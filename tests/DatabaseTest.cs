@@ -41,13 +41,16 @@ namespace mgmtdashboard.Tests
         }
 
         /// <summary>Inserts each row, an object whose properties name the columns.</summary>
-        protected static void Insert(string tcTable, params object[] toRows)
+        protected static void Insert(string tcTable, params object[] toRows) => Insert(tcTable, c => c, toRows);
+
+        /// <summary>Inserts each row, tfColumn giving the column that each property fills.</summary>
+        protected static void Insert(string tcTable, Func<string, string> tfColumn, params object[] toRows)
         {
             ldclasslibrary loLdcommon = Connect(null);
             foreach (object loRow in toRows)
             {
                 var loColumns = loRow.GetType().GetProperties();
-                var loCommand = new OracleCommand("insert into " + tcTable + " (" + string.Join(", ", loColumns.Select(c => c.Name))
+                var loCommand = new OracleCommand("insert into " + tcTable + " (" + string.Join(", ", loColumns.Select(c => tfColumn(c.Name)))
                     + ") values (" + string.Join(", ", loColumns.Select(c => ":" + c.Name)) + ")", loLdcommon.gcConn) { BindByName = true };
                 foreach (var loColumn in loColumns)
                     loCommand.Parameters.Add(new OracleParameter(loColumn.Name, loColumn.GetValue(loRow) ?? DBNull.Value));

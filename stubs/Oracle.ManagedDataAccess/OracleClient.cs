@@ -13,7 +13,6 @@ namespace Oracle.ManagedDataAccess.Client
 {
     public enum OracleDbType
     {
-        Char,
         Date,
         Decimal,
         Int32,

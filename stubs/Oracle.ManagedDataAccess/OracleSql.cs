@@ -1,5 +1,5 @@
 // Stand-in for the Oracle server's SQL dialect: rewrites Oracle SQL text into the PostgreSQL text
-// that the orafce extension runs, by general Oracle rules only (binds, (+) outer joins, rownum,
+// that the orafce extension runs, by general Oracle rules only (binds, (+) outer joins, rownum = 1,
 // rowid, sysdate, sequences, '' as NULL, decode, inline views with no alias). Conversions that a
 // function or operator can do are in stubs/oracle_setup.sql instead.
 using System;
@@ -42,9 +42,8 @@ namespace Oracle.ManagedDataAccess.Client
             }
         }
 
-        private static readonly string[] ClauseWords = { "WHERE", "GROUP", "HAVING", "ORDER", "CONNECT", "START" };
+        private static readonly string[] ClauseWords = { "WHERE", "GROUP", "HAVING", "ORDER" };
         private static readonly string[] JoinWords = { "ON", "JOIN", "LEFT", "RIGHT", "INNER", "FULL", "CROSS", "NATURAL", "OUTER" };
-        private static readonly string[] SetOperators = { "UNION", "INTERSECT", "MINUS", "EXCEPT" };
 
         /// <summary>
         /// Rewrites tcSql for PostgreSQL and adds to toTarget the parameters that its placeholders
@@ -274,15 +273,13 @@ namespace Oracle.ManagedDataAccess.Client
                     toNodes[i] = Raw("CURRENT_TIMESTAMP");
                 else if (loNode.Is("rowid"))
                     toNodes[i] = Raw("ctid");
-                else if (loNode.Is("minus") && !llQualified)
-                    toNodes[i] = Raw("EXCEPT");
-                else if ((loNode.Is("nextval") || loNode.Is("currval")) && llQualified && i > 1 && toNodes[i - 2].Kind == Kind.Word)
+                else if (loNode.Is("nextval") && llQualified && i > 1 && toNodes[i - 2].Kind == Kind.Word)
                 {
                     // seq.nextval becomes nextval('seq')
                     string lcSequence = toNodes[i - 2].Text;
                     toNodes.RemoveRange(i - 2, 2);
                     i -= 2;
-                    toNodes[i] = Raw(loNode.Text.ToLowerInvariant() + "('" + lcSequence + "')");
+                    toNodes[i] = Raw("nextval('" + lcSequence + "')");
                 }
                 else if (loNode.Is("decode") && !llQualified && llCall)
                 {
@@ -293,13 +290,13 @@ namespace Oracle.ManagedDataAccess.Client
                 }
             }
 
-            // each SELECT of a UNION [ALL], INTERSECT or MINUS is rewritten on its own
+            // each SELECT of a UNION [ALL] is rewritten on its own
             var loSegments = new List<List<Node>> { new List<Node>() };
             var loOperators = new List<List<Node>>();
             foreach (Node loNode in toNodes)
             {
                 List<Node> loSegment = loSegments[loSegments.Count - 1];
-                if (SetOperators.Any(loNode.Is))
+                if (loNode.Is("UNION"))
                 {
                     loOperators.Add(new List<Node> { loNode });
                     loSegments.Add(new List<Node>());
@@ -319,10 +316,6 @@ namespace Oracle.ManagedDataAccess.Client
                 if (i > 0) loResult.AddRange(loOperators[i - 1]);
                 loResult.AddRange(RewriteSelect(loSegments[i], ref tnViews));
             }
-
-            // rownum anywhere else numbers the rows as they come
-            for (int i = 0; i < loResult.Count; i++)
-                if (loResult[i].Is("rownum")) loResult[i] = Raw("row_number() over ()");
             toNodes.Clear();
             toNodes.AddRange(loResult);
         }
@@ -357,24 +350,14 @@ namespace Oracle.ManagedDataAccess.Client
         {
             List<List<Node>> loArguments = Split(toArguments, n => n.IsSymbol(","));
             var loCase = new List<Node> { Raw("CASE") };
-            // the result takes the type of the first result, as in Oracle
-            bool llText = loArguments.Count > 2 && Trimmed(loArguments[2]).Count == 1 && Trimmed(loArguments[2])[0].Kind == Kind.String;
-            Func<List<Node>, bool, Node> loResult = (toValue, tlFirst) =>
-            {
-                List<Node> loValue = Trimmed(toValue);
-                bool llLiteral = loValue.Count == 1 && (loValue[0].Kind == Kind.String || loValue[0].Is("NULL"));
-                if (llText && !tlFirst && !llLiteral)
-                    return new Node(Kind.Group, null, new List<Node> { Raw("CAST"), new Node(Kind.Group, null, toValue.Concat(new[] { Raw(" AS text") }).ToList()) });
-                return new Node(Kind.Group, null, toValue);
-            };
             int i = 1;
             for (; i + 1 < loArguments.Count; i += 2)
             {
                 loCase.AddRange(new[] { Raw(" WHEN "), new Node(Kind.Group, null, loArguments[0]), Raw(" IS NOT DISTINCT FROM "),
-                    new Node(Kind.Group, null, loArguments[i]), Raw(" THEN "), loResult(loArguments[i + 1], i == 1) });
+                    new Node(Kind.Group, null, loArguments[i]), Raw(" THEN "), new Node(Kind.Group, null, loArguments[i + 1]) });
             }
             if (i < loArguments.Count)
-                loCase.AddRange(new[] { Raw(" ELSE "), loResult(loArguments[i], false) });
+                loCase.AddRange(new[] { Raw(" ELSE "), new Node(Kind.Group, null, loArguments[i]) });
             // a space after END, as a word may follow the call directly: decode(..)else
             loCase.Add(Raw(" END "));
             return loCase;
@@ -382,7 +365,7 @@ namespace Oracle.ManagedDataAccess.Client
 
         /// <summary>
         /// Rewrites one SELECT of this level: names an inline view that has no alias, turns
-        /// rownum limits into LIMIT and (+) outer joins into LEFT JOINs.
+        /// rownum = 1 into LIMIT 1 and (+) outer joins into LEFT JOINs.
         /// </summary>
         private static List<Node> RewriteSelect(List<Node> toNodes, ref int tnViews)
         {
@@ -399,7 +382,7 @@ namespace Oracle.ManagedDataAccess.Client
                 Node loNode = toNodes[i];
                 if (loNode.Kind != Kind.Group) continue;
                 int lnInner = NextSignificant(loNode.Items, 0);
-                if (lnInner < 0 || !(loNode.Items[lnInner].Is("SELECT") || loNode.Items[lnInner].Is("WITH"))) continue;
+                if (lnInner < 0 || !loNode.Items[lnInner].Is("SELECT")) continue;
                 int lnNext = NextSignificant(toNodes, i + 1);
                 if (lnNext < 0 || lnNext >= lnFromEnd || toNodes[lnNext].IsSymbol(",") || JoinWords.Any(toNodes[lnNext].Is))
                 {
@@ -428,21 +411,13 @@ namespace Oracle.ManagedDataAccess.Client
                 }
             }
 
-            string lcLimit = null;
+            bool llLimit = false;
             foreach (List<Node> loCondition in loConditions.ToList())
             {
                 List<Node> loTerms = Trimmed(loCondition);
                 if (loTerms.Count != 3) continue;
-                bool llLeft = loTerms[0].Is("rownum") && loTerms[2].Kind == Kind.Number;
-                bool llRight = loTerms[2].Is("rownum") && loTerms[0].Kind == Kind.Number;
-                if (!llLeft && !llRight) continue;
-                string lcOperator = loTerms[1].Text;
-                if (llRight) lcOperator = lcOperator == ">=" ? "<=" : lcOperator == ">" ? "<" : lcOperator;
-                decimal lnBound = decimal.Parse(llLeft ? loTerms[2].Text : loTerms[0].Text, System.Globalization.CultureInfo.InvariantCulture);
-                if (lcOperator == "=" && lnBound == 1) lcLimit = "1";
-                else if (lcOperator == "<=") lcLimit = Math.Floor(lnBound).ToString();
-                else if (lcOperator == "<") lcLimit = (Math.Ceiling(lnBound) - 1).ToString();
-                else continue;
+                if (!(loTerms[0].Is("rownum") && loTerms[1].IsSymbol("=") && loTerms[2].Kind == Kind.Number && loTerms[2].Text == "1")) continue;
+                llLimit = true;
                 loConditions.Remove(loCondition);
             }
 
@@ -459,7 +434,7 @@ namespace Oracle.ManagedDataAccess.Client
                 loResult.AddRange(Join(loConditions, Raw(" AND ")));
             }
             loResult.AddRange(toNodes.GetRange(lnWhereEnd, toNodes.Count - lnWhereEnd));
-            if (lcLimit != null) loResult.Add(Raw(" LIMIT " + lcLimit));
+            if (llLimit) loResult.Add(Raw(" LIMIT 1"));
             return loResult;
         }
 

@@ -17,9 +17,7 @@ CREATE OPERATOR oracle.- (RIGHTARG = text, FUNCTION = oracle.negate_text);
 -- Oracle converts a number given to a character function (LOWER) or to LIKE to text
 CREATE FUNCTION oracle.lower(numeric) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.lower(CAST($1 AS text)) $$;
 CREATE FUNCTION oracle.number_like(numeric, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT CAST($1 AS text) LIKE $2 $$;
-CREATE FUNCTION oracle.number_not_like(numeric, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT CAST($1 AS text) NOT LIKE $2 $$;
 CREATE OPERATOR oracle.~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = oracle.number_like);
-CREATE OPERATOR oracle.!~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = oracle.number_not_like);
 
 -- Plain stand-in for the site's database package GardaTroETLLIB: gettotalsettlement gives the
 -- day's total settlement as text; here it is always zero, in the format of the dashboard's totals
@@ -27,29 +25,19 @@ CREATE SCHEMA gardatroetllib;
 GRANT USAGE ON SCHEMA gardatroetllib TO PUBLIC;
 CREATE FUNCTION gardatroetllib.gettotalsettlement(oracle.date) RETURNS oracle.varchar2 LANGUAGE sql STABLE AS $$ SELECT CAST(pg_catalog.to_char(0, '9999999999999.00') AS oracle.varchar2) $$;
 
--- Oracle's || takes NULL as empty text (NULL only when both sides are): orafce's varchar2 || by its switch, text by these
+-- Oracle's || takes NULL as empty text (NULL only when both sides are): orafce's varchar2 || by its switch, text by this
 DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET orafce.varchar2_null_safe_concat = on', current_database()); END $$;
 CREATE FUNCTION oracle.concat_null_empty(text, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
-CREATE FUNCTION oracle.concat_null_empty(text, anynonarray) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
-CREATE FUNCTION oracle.concat_null_empty(anynonarray, text) RETURNS text LANGUAGE sql STABLE AS $$ SELECT CASE WHEN $1 IS NULL AND $2 IS NULL THEN NULL ELSE pg_catalog.concat($1, $2) END $$;
 CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
-CREATE OPERATOR oracle.|| (LEFTARG = text, RIGHTARG = anynonarray, FUNCTION = oracle.concat_null_empty);
-CREATE OPERATOR oracle.|| (LEFTARG = anynonarray, RIGHTARG = text, FUNCTION = oracle.concat_null_empty);
 
 -- Oracle's ADD_MONTHS returns a DATE (so DATE - ADD_MONTHS(..) is days) and takes any number of months, truncated
 CREATE FUNCTION oracle.add_months(oracle.date, integer) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT CAST(oracle.add_months(CAST($1 AS pg_catalog.date), $2) + CAST($1 AS time) AS oracle.date) $$;
 CREATE FUNCTION oracle.add_months(oracle.date, numeric) RETURNS oracle.date LANGUAGE sql STABLE AS $$ SELECT oracle.add_months($1, CAST(trunc($2) AS integer)) $$;
 
--- Oracle's NVL of mixed types: the result takes the first argument's type and the second is
--- converted to it (character first: character; number first: number; date first: date). Made
--- over text, not varchar2, whose implicit casts to every type would make calls ambiguous.
+-- Oracle's NVL with character text second: the result takes the first argument's type (character,
+-- number or date) and the text is converted to it. Made over text, not varchar2, whose implicit
+-- casts to every type would make calls ambiguous.
 CREATE FUNCTION oracle.nvl(text, text) RETURNS text
-    AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
-CREATE FUNCTION oracle.nvl(text, numeric) RETURNS text
-    AS $$ SELECT coalesce($1, $2::text) $$ LANGUAGE sql IMMUTABLE;
-CREATE FUNCTION oracle.nvl(text, integer) RETURNS text
-    AS $$ SELECT coalesce($1, $2::text) $$ LANGUAGE sql IMMUTABLE;
-CREATE FUNCTION oracle.nvl(numeric, numeric) RETURNS numeric
     AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
 CREATE FUNCTION oracle.nvl(numeric, text) RETURNS numeric
     AS $$ SELECT coalesce($1, $2::numeric) $$ LANGUAGE sql IMMUTABLE;
@@ -59,10 +47,4 @@ CREATE FUNCTION oracle.nvl(oracle.date, text) RETURNS oracle.date
 -- Oracle compares a CHAR with a VARCHAR2 by nonpadded semantics: the CHAR value keeps its trailing
 -- blanks (PostgreSQL's cast of bpchar to text drops them; concat keeps them)
 CREATE FUNCTION oracle.char_eq_text(bpchar, text) RETURNS boolean AS $$ SELECT concat($1) = $2 $$ LANGUAGE sql STABLE STRICT;
-CREATE FUNCTION oracle.text_eq_char(text, bpchar) RETURNS boolean AS $$ SELECT $1 = concat($2) $$ LANGUAGE sql STABLE STRICT;
-CREATE FUNCTION oracle.char_ne_text(bpchar, text) RETURNS boolean AS $$ SELECT concat($1) <> $2 $$ LANGUAGE sql STABLE STRICT;
-CREATE FUNCTION oracle.text_ne_char(text, bpchar) RETURNS boolean AS $$ SELECT $1 <> concat($2) $$ LANGUAGE sql STABLE STRICT;
-CREATE OPERATOR oracle.= (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_eq_text, COMMUTATOR = OPERATOR(oracle.=), NEGATOR = OPERATOR(oracle.<>));
-CREATE OPERATOR oracle.= (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_eq_char, COMMUTATOR = OPERATOR(oracle.=), NEGATOR = OPERATOR(oracle.<>));
-CREATE OPERATOR oracle.<> (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_ne_text, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));
-CREATE OPERATOR oracle.<> (LEFTARG = text, RIGHTARG = bpchar, FUNCTION = oracle.text_ne_char, COMMUTATOR = OPERATOR(oracle.<>), NEGATOR = OPERATOR(oracle.=));
+CREATE OPERATOR oracle.= (LEFTARG = bpchar, RIGHTARG = text, FUNCTION = oracle.char_eq_text);

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using Oracle.ManagedDataAccess.Client;
 
 namespace example
 {
@@ -24,9 +25,14 @@ namespace example
             if (args.Length > 3) loLdcommon.gnFinancialyear = int.Parse(args[3]);
             DateTime ldTransactiondate = DateTime.ParseExact(args[1], "dd/MM/yyyy", CultureInfo.InvariantCulture);
 
-            if (!initconnect.dbconnect.Openconnection(loLdcommon, lcConnectionstring))
+            try
             {
-                Console.Error.WriteLine(loLdcommon.gcErrormessage);
+                loLdcommon.gcConn = new OracleConnection(lcConnectionstring);
+                loLdcommon.gcConn.Open();
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("Database connection failed: " + ex.Message);
                 return 1;
             }
             var loDashdetails = new mgmtdashboard.dashdetails();

@@ -12,7 +12,7 @@ namespace mgmtdashboard.Tests
 {
     /// <summary>
     /// Base of the tests: every test starts from empty tables, inserts its own rows and calls
-    /// dashdetails as a caller does, with a connection freshly opened by dbconnect.
+    /// dashdetails as a caller does, with a freshly opened connection.
     /// </summary>
     public abstract class DatabaseTest
     {
@@ -32,11 +32,11 @@ namespace mgmtdashboard.Tests
             loLdcommon.gcConn.Dispose();
         }
 
-        /// <summary>A caller's ldclasslibrary with its connection opened by dbconnect.</summary>
+        /// <summary>A caller's ldclasslibrary with its connection opened.</summary>
         protected static ldclasslibrary Connect(string tcFirmnumber, int tnFinancialyear = 0)
         {
-            var loLdcommon = new ldclasslibrary { gcFirmnumber = tcFirmnumber, gnFinancialyear = tnFinancialyear };
-            Assert.True(initconnect.dbconnect.Openconnection(loLdcommon, Connectionstring), loLdcommon.gcErrormessage);
+            var loLdcommon = new ldclasslibrary { gcFirmnumber = tcFirmnumber, gnFinancialyear = tnFinancialyear, gcConn = new OracleConnection(Connectionstring) };
+            loLdcommon.gcConn.Open();
             return loLdcommon;
         }
 

@@ -3,7 +3,7 @@ namespace mgmtdashboard
     public partial class dashdetails
     {
         /// <summary>The message of one of the library's error codes.</summary>
-        public string ErrorCode(int tnCode)
+        private string ErrorCode(int tnCode)
         {
             switch (tnCode)
             {

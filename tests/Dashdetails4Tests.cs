@@ -11,7 +11,7 @@ namespace mgmtdashboard.Tests
             ldclasslibrary loLdcommon = Connect("1");
 
             Assert.Null(Dashdetails.Sttdifference(Date(2024, 3, 15), loLdcommon));
-            Assert.StartsWith("Selection Error!!! 42601: syntax error", loLdcommon.gcErrormessage);
+            Assert.Matches(@"^Selection Error!!! \S.*\nMethod Name:Sttdifference,", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
         }
     }

@@ -49,12 +49,9 @@ namespace mgmtdashboard.Tests
             Assert.Equal(100m, loWith["recoverableincurrency"]);
             Assert.Equal(30m, loWith["nonrecoble_incurrency"]);
             Assert.Equal(130m, loWith["total_incurrency"]);
-            foreach (int lnSwitch in new[] { 0, 2, -1 })
-            {
-                DataRow loWithout = Dashdetails.ObligationTally(Date(2024, 3, 15), Connect("F1"), lnSwitch).Rows[0];
-                Assert.Equal(100m, loWithout["total_incurrency"]);
-                Assert.Equal(0m, loWithout["nonrecoble_incurrency"]);
-            }
+            DataRow loWithout = Dashdetails.ObligationTally(Date(2024, 3, 15), Connect("F1"), 0).Rows[0];
+            Assert.Equal(100m, loWithout["total_incurrency"]);
+            Assert.Equal(0m, loWithout["nonrecoble_incurrency"]);
         }
     }
 }

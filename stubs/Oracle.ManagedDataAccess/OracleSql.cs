@@ -1,7 +1,7 @@
 // Stand-in for the Oracle server's SQL dialect: rewrites Oracle SQL text into the PostgreSQL text
 // that the orafce extension runs, by general Oracle rules only (binds, (+) outer joins, rownum = 1,
-// rowid, sysdate, sequences, '' as NULL, decode, inline views with no alias). Conversions that a
-// function or operator can do are in stubs/oracle_setup.sql instead.
+// rowid, sysdate, sequences, '' as NULL, also from TRIM, decode, inline views with no alias).
+// Conversions that a function or operator can do are in stubs/oracle_setup.sql instead.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -280,6 +280,15 @@ namespace Oracle.ManagedDataAccess.Client
                     toNodes.RemoveRange(i - 2, 2);
                     i -= 2;
                     toNodes[i] = Raw("nextval('" + lcSequence + "')");
+                }
+                else if ((loNode.Is("trim") || loNode.Is("ltrim") || loNode.Is("rtrim")) && !llQualified && llCall)
+                {
+                    // '' is NULL in Oracle, so a trim that comes out empty gives NULL
+                    var loCall = toNodes.GetRange(i, lnNext - i + 1);
+                    loCall.Add(Raw(", ''"));
+                    toNodes.RemoveRange(i, lnNext - i + 1);
+                    toNodes.InsertRange(i, new[] { Raw("NULLIF"), new Node(Kind.Group, null, loCall) });
+                    i++;
                 }
                 else if (loNode.Is("decode") && !llQualified && llCall)
                 {

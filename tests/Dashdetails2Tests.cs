@@ -78,6 +78,14 @@ namespace mgmtdashboard.Tests
         }
 
         [Fact]
+        public void Ps03detailsTakesBlankCodesAsNull()
+        {
+            // TRIM of blanks is NULL in Oracle: a blank organisation code counts from doj, a blank payroll code falls through to fax
+            Assert.Equal(50m, Ps03("ldemployee", Employee("E1", "  "), "E1")["effective_month"]);
+            Assert.Equal("FAX-7", Ps03("ldemployee", Employee("E2", tcPayroll: "  ", tcFax: "FAX-7"), "E2")["country"]);
+        }
+
+        [Fact]
         public void UnpledgedetailsMatchesOnlyTheChangeDate()
         {
             Insert("ldtmploy", Employee("E1", "X"));

@@ -95,7 +95,7 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + " accd_dptype, ";
                 lcselectstring = lcselectstring + " accd_trans_typ ";
                 lcselectstring = lcselectstring + " ) accd ,";
-                lcselectstring = lcselectstring + " (Select ";
+                lcselectstring = lcselectstring + " (Select distinct ";
                 lcselectstring = lcselectstring + " accd_isin, ";
                 lcselectstring = lcselectstring + " accd_short_name ";
                 lcselectstring = lcselectstring + " FROM ";
@@ -120,8 +120,8 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + " and  accd_a.accd_sub_acc = accd_b.accp_broker_no(+) ";
                 lcselectstring = lcselectstring + " ) accd_isin";
                 lcselectstring = lcselectstring + " WHERE ";
-                // This is an inner join on ISIN alone. A position row appears once for each row of
-                // the name subquery that has the same ISIN.
+                // This is an inner join on ISIN alone. The name subquery is distinct, so a position
+                // row appears once for each short name of its ISIN, not once per transfer row.
                 lcselectstring = lcselectstring + " accd.accd_isin             =accd_isin.accd_isin ";
                 Oracle.ManagedDataAccess.Client.OracleCommand loCommand = new Oracle.ManagedDataAccess.Client.OracleCommand(lcselectstring, loLdcommon.gcConn);
                 // With binding by name, the single "firmno" parameter fills all three :firmno
@@ -247,7 +247,7 @@ namespace mgmtdashboard
                 // The outer query and an inner subquery both use the alias accd_a. Inside the name
                 // subquery, accd_a refers to the inner one.
                 lcselectstring = lcselectstring + " ) accd_a";
-                lcselectstring = lcselectstring + " ,( SELECT accd_isin ";
+                lcselectstring = lcselectstring + " ,( SELECT DISTINCT accd_isin ";
                 lcselectstring = lcselectstring + " ,accd_short_name ";
                 lcselectstring = lcselectstring + " FROM ";
                 lcselectstring = lcselectstring + " (SELECT accd_isin,accd_short_name ";
@@ -289,8 +289,8 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + " accd_a.accd_isin = accd_b.accp_isin";
                 lcselectstring = lcselectstring + " ) accd_b";
                 lcselectstring = lcselectstring + " WHERE ";
-                // The final join on ISIN repeats each grouped row once for every name row with
-                // that ISIN.
+                // The name subquery is distinct, so the final join on ISIN gives each grouped row
+                // once for every short name of its ISIN.
                 lcselectstring = lcselectstring + " accd_a.accd_isin = accd_b.accd_isin ";
                 // This query has no bind variables, so the adapter is built straight from the text
                 // and connection.

@@ -87,8 +87,8 @@ namespace mgmtdashboard
                 lcSql += "  GROUP BY COALESCE(ITEM_TYPE,ITEM_TYPE ,'NA')" + Environment.NewLine;
                 lcSql += " UNION ALL " + Environment.NewLine;
                 lcSql += " SELECT SUM(case WHEN OPENING_STOCK_TYPE = 'D' THEN AMOUNT ELSE -AMOUNT END)AS BALAMT,COALESCE(ITEM_TYPE,ITEM_TYPE,'NA')AS ITEM_TYPE  FROM"+Environment.NewLine;
-                lcSql += " SALEBILL  WHERE (TO_DATE(TRAN_DT,'DD/MM/YYYY')) >= (TO_DATE((SELECT MAX(STR_TDT) STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'DD/MM/YYYY')) " + Environment.NewLine;
-                lcSql += " AND (TO_DATE(TRAN_DT,'DD/MM/YYYY')) <= TO_DATE('"+ tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
+                lcSql += " SALEBILL  WHERE (TRUNC(TRAN_DT)) >= (TRUNC((SELECT MAX(STR_TDT) STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno))) " + Environment.NewLine;
+                lcSql += " AND (TRUNC(TRAN_DT)) <= TO_DATE('"+ tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
                 lcSql += " group by COALESCE(item_type,item_type,'NA') " + Environment.NewLine;
                 lcSql += " UNION ALL" + Environment.NewLine;
                 lcSql += "  SELECT ROUND(SUM(SaleBill.BALANCE),2) AS BALAMT,COALESCE(SaleBill.ITEM_TYPE,SaleBill.ITEM_TYPE,'NA') AS ITEM_TYPE FROM SaleBill INNER JOIN "+Environment.NewLine;
@@ -100,23 +100,24 @@ namespace mgmtdashboard
                 lcSql += " GROUP BY COALESCE(Salebill.ITEM_TYPE,Salebill.ITEM_TYPE,'NA') " + Environment.NewLine;
                 lcSql += "  )D inner join transactionmaster E on d.item_type=e.item_type group by E.ITEM_TYPE)CB ON CB.ITEM_TYPE=AU.ITEM_TYPE" + Environment.NewLine;
 
-                lcSql += " LEFT JOIN(" + Environment.NewLine;
+                // E sums the DB and SBL rows of each item type, so a category is listed once.
+                lcSql += " LEFT JOIN( SELECT SUM(NET_DEBIT) AS NET_DEBIT,SUM(NET_CREDIT) AS NET_CREDIT,SUM(NET_OPAMT) AS NET_OPAMT,ITEM_TYPE FROM (" + Environment.NewLine;
                 // NET_OPAMT counts 'D' as negative here, the opposite of the opening-balance sign
                 // above.
                 lcSql += " SELECT ROUND(sum(case OPENING_STOCK_TYPE when 'D' then - Amount end),2) AS NET_DEBIT,ROUND(sum(case OPENING_STOCK_TYPE when 'C' then Amount end),2) AS NET_CREDIT,ROUND(SUM(case OPENING_STOCK_TYPE when 'D' then 0-amount else amount end),2) AS NET_OPAMT,COALESCE(item_type,(item_type),'NA') AS ITEM_TYPE" + Environment.NewLine;
                 lcSql += " FROM SALEBILL WHERE upper(substr(Tag,1,2))='DB' and lock_status = 'L' and";
-                lcSql +=" to_date(tran_Dt, 'DD/mm/YYYY') <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')"+ Environment.NewLine;
-                lcSql += " and  to_date(tran_dt, 'DD/mm/YYYY') >= to_date((SELECT to_char(MAX(STR_TDT),'DD/mm/YYYY') STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'dd/mm/yyyy')" + Environment.NewLine;
+                lcSql +=" trunc(tran_Dt) <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')"+ Environment.NewLine;
+                lcSql += " and  trunc(tran_dt) >= to_date((SELECT to_char(MAX(STR_TDT),'DD/mm/YYYY') STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'dd/mm/yyyy')" + Environment.NewLine;
                 lcSql += "  GROUP BY COALESCE(item_type,(item_type),'NA')" + Environment.NewLine;
 
                 lcSql += " UNION ALL " + Environment.NewLine;
                 lcSql += " SELECT ROUND(sum(CASE OPENING_STOCK_TYPE WHEN 'D' THEN AMOUNT ELSE -AMOUNT END), 2) AS NET_DEBIT, ROUND(sum(CASE OPENING_STOCK_TYPE WHEN 'C' THEN AMOUNT ELSE -AMOUNT END), 2)AS NET_CREDIT,ROUND(sum(CASE OPENING_STOCK_TYPE WHEN 'D' THEN amount else 0-amount end), 2) as NET_OPAMT  ,COALESCE(ITEM_TYPE, (ITEM_TYPE), 'NA') AS ITEM_TYPE" + Environment.NewLine;
                 lcSql += " FROM SALEBILL WHERE upper(substr(Tag,1,3))='SBL' and lock_status='L' and" + Environment.NewLine;
-                lcSql += " to_date(tran_Dt, 'DD/mm/YYYY') <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
-                lcSql += " and  to_date(tran_dt, 'DD/mm/YYYY') >= to_date((SELECT to_char(MAX(STR_TDT),'DD/mm/YYYY') STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'dd/mm/yyyy')" + Environment.NewLine;
+                lcSql += " trunc(tran_Dt) <= to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy')" + Environment.NewLine;
+                lcSql += " and  trunc(tran_dt) >= to_date((SELECT to_char(MAX(STR_TDT),'DD/mm/YYYY') STR_TDT FROM OPENINGSTOCK WHERE itemtype=:firmno),'dd/mm/yyyy')" + Environment.NewLine;
                 lcSql += "  GROUP BY COALESCE(ITEM_TYPE, (ITEM_TYPE), 'NA')" + Environment.NewLine;
 
-                lcSql += ")E on e.item_type=au.item_type" + Environment.NewLine;
+                lcSql += ") GROUP BY ITEM_TYPE)E on e.item_type=au.item_type" + Environment.NewLine;
 
                 // Types not listed rank 0. With the descending sort they come last, and Customer
                 // (1) follows the higher-ranked types.
@@ -359,7 +360,7 @@ namespace mgmtdashboard
                 // Overdue totals are tagged 'A' so they group with the active limits from the
                 // first branch.
                 lcSql += " 'A' AS LOCK_STATUS FROM SALEBILL a" + Environment.NewLine;
-                lcSql += " INNER JOIN CUSTOMER b on a.ACNUT=b.firm_code WHERE to_date(a.due_date,'dd/MM-yyyy')<to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/MM/yyyy')" + Environment.NewLine;
+                lcSql += " INNER JOIN CUSTOMER b on a.ACNUT=b.firm_code WHERE trunc(a.due_date)<to_date('" + tdTransactiondate.ToString("dd/MM/yyyy") + "','dd/MM/yyyy')" + Environment.NewLine;
                 // Only bills with an outstanding balance count as overdue. Bills that are fully
                 // paid or in credit are left out.
                 lcSql += " and a.balance>0" + Environment.NewLine;

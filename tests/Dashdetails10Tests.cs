@@ -32,6 +32,7 @@ namespace mgmtdashboard.Tests
                 Bill("Retailer", Date(2024, 2, 10), "D", 200m, "X"),                  // on the opening-stock date
                 Bill("Retailer", Date(2024, 3, 5), "C", 50m, "SBL", 30m, tcRef: "W1"),  // later, though its dd/mm/yyyy text sorts first
                 Bill("Retailer", Date(2024, 3, 20), "D", 999m, "SBL", 999m, tcRef: "W1"), // after the date
+                Bill("Retailer", Date(2024, 3, 10), "D", 10m, "DB"),                    // a DB row beside the SBL one: still one Retailer row
                 Bill("Customer", Date(2024, 3, 1), "D", 80m, "DB1"),
                 Bill("Customer", Date(2024, 3, 2), "C", 20m, "DB2"));
 
@@ -43,10 +44,27 @@ namespace mgmtdashboard.Tests
             Assert.Equal(new[] { "Retailer", "Patients", "BOFFIRM", "Customer" }, loRows.Take(4).Select(r => (string)r["item_type"]));
             Assert.Equal(8, loRows.Count);
             string[] laColumns = { "item_order", "opening_balance", "closing_balance", "net_debit", "net_credit", "net_opamt" };
-            // closing: opening stock 1000, bills on its date 200, bills from it to the date 200 - 50, locked SBL balance 30
-            Assert.Equal(new object[] { 8, 200m, 1380m, -50m, 50m, -50m }, Row(loRows[0], laColumns));
+            // closing: opening stock 1000, bills on its date 200, bills from it to the date 200 - 50 + 10, locked SBL balance 30
+            Assert.Equal(new object[] { 8, 200m, 1390m, -60m, 50m, -60m }, Row(loRows[0], laColumns));
             Assert.Equal(new object[] { 6, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value }, Row(loRows[1], laColumns));
             Assert.Equal(new object[] { 2, DBNull.Value, -240m, -80m, 20m, -60m }, Row(loRows[3], laColumns));
+        }
+
+        [Fact]
+        public void InstitutiondetailsAndLogicalLimitdetailsReadTheirDatesWhateverTheSessionDateFormat()
+        {
+            Insert("openingstock", new { itemtype = "F1", item_type = "Retailer", str_tdt = Date(2024, 2, 10) });
+            Insert("customer", new { firm_code = "A1", item_type = "Retailer" });
+            Insert("salebill", Bill("Retailer", Date(2024, 3, 1), "D", 80m, "DB1"), Dues("A1", Date(2024, 3, 1), "D", 400m, 100m));
+            Func<Ldcommon.ldclasslibrary> lfConnect = () =>
+            {
+                var loLdcommon = Connect("F1");
+                Execute(loLdcommon, "SET orafce.nls_date_format = 'YYYY-MM-DD'");
+                return loLdcommon;
+            };
+
+            Assert.Equal(-80m, Dashdetails.Institutiondetails(Date(2024, 3, 15), lfConnect()).Rows[0]["net_debit"]);
+            Assert.Equal(400m, Dashdetails.LogicalLimitdetails(Date(2024, 3, 15), lfConnect()).Rows[0]["amount"]);
         }
 
         [Fact]

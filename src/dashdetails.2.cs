@@ -395,10 +395,10 @@ namespace mgmtdashboard
                 // salarydate.
                 cmdstr = cmdstr + "  and emplight.salarychangedate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "";  
                 cmdstr = cmdstr + "  and emplight.salarydate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "";  
-                // The history row must match the transaction date on both chequedate and
-                // salarydate.
-                cmdstr = cmdstr + "  and historyemployee.chequedate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
-                cmdstr = cmdstr + "  and historyemployee.salarydate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";               
+                // The history row is outer joined on both chequedate and salarydate as well, so an
+                // employee with no history row of the transaction date keeps a row.
+                cmdstr = cmdstr + "  and historyemployee.chequedate(+) = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
+                cmdstr = cmdstr + "  and historyemployee.salarydate(+) = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";               
                 cmdstr = cmdstr + "  and j1.lng_codevalue = ldemployee.category ";
                 cmdstr = cmdstr + "  and emplight.salarydate between ldemployee.doj and ldemployee.report_Date";
                 // UNION removes identical rows across the current staff branch and the ldtmploy
@@ -430,8 +430,8 @@ namespace mgmtdashboard
                 cmdstr = cmdstr + "  and LDEMPLOYEE.firm_number = historyemployee.emp_no(+)";
                 cmdstr = cmdstr + "  and emplight.salarychangedate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "";  
                 cmdstr = cmdstr + "  and emplight.salarydate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + "";
-                cmdstr = cmdstr + "  and historyemployee.chequedate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
-                cmdstr = cmdstr + "  and historyemployee.salarydate = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
+                cmdstr = cmdstr + "  and historyemployee.chequedate(+) = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
+                cmdstr = cmdstr + "  and historyemployee.salarydate(+) = " + "'" + tdTransactiondate.ToString("dd/MM/yyyy") + "'" + " ";
                 
                 cmdstr = cmdstr + "  and j1.lng_codevalue = ldemployee.category ";
                 cmdstr = cmdstr + "  and emplight.salarydate between LDEMPLOYEE.doj and LDEMPLOYEE.report_Date";

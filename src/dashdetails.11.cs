@@ -170,11 +170,9 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(loError.StackTrace, ".cs:line").Index > 0)
                     {
-                        // The stack trace is cut just after the first ":line ", so this parses
-                        // only when that frame's line number is the last text in the trace; with
-                        // more frames after it, Convert.ToInt32 throws inside the catch block and
-                        // the error message is never stored or logged.
-                        lnLinenumber = Convert.ToInt32(loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6));
+                        // The stack trace is cut just after the first ":line "; Val reads the
+                        // digits there and stops at the rest of the trace.
+                        lnLinenumber = (int)Microsoft.VisualBasic.Conversion.Val(loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error while viewing Dashboard statistics." + loError.Message + Environment.NewLine +
@@ -197,6 +195,9 @@ namespace mgmtdashboard
                 // state check throws on the null connection.
                 loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
+                // the command and transaction, where an early return or an error left them
+                loSmartsqlcmd?.Dispose();
+                loSmarttransaction?.Dispose();
 
                 loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;

@@ -309,7 +309,7 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(ex.StackTrace, "(\\d){1,}").Index > 0)
                     {
-                        lcLineofcodenumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        lcLineofcodenumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 // 13625 General error.                 

@@ -549,7 +549,7 @@ namespace mgmtdashboard
                 {
                     if ((Regex.Match(ex.StackTrace, "line").Index > 0))
                     {
-                        lcMethodName = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        lcMethodName = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 // The message joins the exception text, this method's name and the trace fragment.

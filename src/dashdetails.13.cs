@@ -155,7 +155,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "linenumber").Index > 0)
                     {
-                        errorline = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("linenumber", 0) + 6));
+                        errorline = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("linenumber", 0) + 10));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error in procedure when calling  " + ex.Message + System.Environment.NewLine + "Error in : " + MethodBase.GetCurrentMethod().Name + "  :  " + errorline;

@@ -121,7 +121,7 @@ namespace mgmtdashboard
                     {
                         // Takes everything after the first "line" match through to the end of the
                         // trace, not just one number.
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -224,7 +224,7 @@ namespace mgmtdashboard
                     int ind = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index;
                     if (ind > 0)
                     {
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -326,7 +326,7 @@ namespace mgmtdashboard
                     int ind = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index;
                     if (ind > 0)
                     {
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -426,7 +426,7 @@ namespace mgmtdashboard
                 {
                    if ( Conversion.Val( System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index)  > 0)
                     {
-                        errorlinenum = (int)Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        errorlinenum = (int)Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum.ToString();

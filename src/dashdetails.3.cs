@@ -144,7 +144,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 6));
+                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 // strsql still holds the full query text here, because it is cleared only on
@@ -317,7 +317,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 6));
+                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 loLdcommon.WriteToErrorLog("DASHBOARD-MGMT-STAMPDETAILS", exc_Error.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "(mgmtdashboard-LDWebServices.ASMX.CS)", strsql);
@@ -463,7 +463,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 6));
+                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 loLdcommon.WriteToErrorLog("DASHBOARD-MGMT-STTDETAILS", exc_Error.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "(mgmtdashboard-LDWebServices.ASMX.CS)", strsql);

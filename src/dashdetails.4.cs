@@ -137,7 +137,7 @@ namespace mgmtdashboard
 
                     if (System.Text.RegularExpressions.Regex.Match(exceptionObject.StackTrace, "lineNumber").Index > 0)
                     {
-                        lsCheck = Convert.ToString(exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 6));
+                        lsCheck = Convert.ToString(exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 10));
                     }
                 }
 

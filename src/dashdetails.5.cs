@@ -101,7 +101,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line[ ]*\d+").Index > 0)
                     {
-                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 6));
+                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 
@@ -199,7 +199,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line[ ]*\d+").Index > 0)
                     {
-                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 6));
+                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 

@@ -2,7 +2,7 @@
 -- each table with only the columns its SQL names. Loaded by stubs/postgres.sh with the oracle
 -- schema first on the search path, so date and varchar2 are Oracle's (orafce).
 
--- EarlyPayindeliveries (dashdetails.13.cs)
+-- EarlyPayindeliveries (dashdetails.EarlyPayindeliveries.cs)
 CREATE TABLE ldoutstockout (
     outstockout_number varchar2(20),
     outstockout_firmnumber varchar2(10),
@@ -32,7 +32,7 @@ CREATE TABLE ldpayterm (
     payterm_paicode varchar2(2)
 );
 
--- Institutiondetails, LogicalStockdetails, LogicalLimitdetails (dashdetails.10.cs)
+-- Institutiondetails, LogicalStockdetails, LogicalLimitdetails (dashdetails.Categorydetails.cs)
 CREATE TABLE salebill (
     item_type varchar2(20),
     tran_dt date,
@@ -62,7 +62,7 @@ CREATE TABLE openingstock (
     kcttamountscn_amt numeric
 );
 
--- firm is read by Institutiondetails (dashdetails.10.cs) and Billprocessdetails (dashdetails.3.cs)
+-- firm is read by Institutiondetails (dashdetails.Categorydetails.cs) and Billprocessdetails (dashdetails.Billdetails.cs)
 CREATE TABLE firm (
     firm_code varchar2(20),
     firmnumber numeric,
@@ -86,7 +86,7 @@ CREATE TABLE credit_limit (
     limit_status varchar2(1)
 );
 
--- Contractdetails (dashdetails.8.cs)
+-- Contractdetails (dashdetails.Contracts.cs)
 CREATE TABLE pt_owner_contract_vw (
     client_no varchar2(20),
     transaction_date date,
@@ -104,7 +104,7 @@ CREATE TABLE fir_owner_vw (
     transaction_code varchar2(20)
 );
 
--- Masterdatadetails, Masternonsettledatadetails, Poadetails, Pledgedetails (dashdetails.9.cs)
+-- Masterdatadetails, Masternonsettledatadetails, Poadetails, Pledgedetails (dashdetails.Masterdata.cs)
 CREATE TABLE bcs_acc_trf_dtl_t (
     accd_trf_cd varchar2(20),
     accd_com_cd varchar2(10),
@@ -137,7 +137,7 @@ CREATE TABLE bcs_accpt_t (
     tradeaccount varchar2(20)
 );
 
--- Billprocessdetails, Stampdetails, Sttdetails (dashdetails.3.cs)
+-- Billprocessdetails, Stampdetails, Sttdetails (dashdetails.Billdetails.cs)
 CREATE TABLE billnumbers (
     billnumberid numeric,
     firmid numeric,
@@ -189,7 +189,7 @@ CREATE TABLE trustinvoices_active (
     xdate date
 );
 
--- Transactiondetails (DashDetails.cs): taccode is compared with numbers and, in lower() and
+-- Transactiondetails (dashdetails.cs): taccode is compared with numbers and, in lower() and
 -- LIKE, read as text
 CREATE TABLE lntxnview (
     cmpcode varchar2(10),
@@ -229,7 +229,7 @@ CREATE TABLE lnagentdetailsview (
     agenbalance numeric
 );
 
--- Ps03details, Unpledgedetails, Mg13details (dashdetails.2.cs)
+-- Ps03details, Unpledgedetails, Mg13details (dashdetails.Salarydetails.cs)
 CREATE TABLE ldemployee (
     firm_number varchar2(20),
     emp_no varchar2(20),
@@ -340,7 +340,7 @@ CREATE TABLE historyemployee (
     amt_contract_benefit numeric
 );
 
--- ObligationTally (dashdetails.14.cs)
+-- ObligationTally (dashdetails.ObligationTally.cs)
 CREATE TABLE dashboardmgmt_summary (
     record_id numeric,
     firmno varchar2(10),
@@ -356,7 +356,7 @@ CREATE TABLE dashboardmgmt_summary (
     exrate numeric
 );
 
--- Top100payment, Top100receipt, Top100manualcredit, Clientopening (dashdetails.15.cs)
+-- Top100payment, Top100receipt, Top100manualcredit, Clientopening (dashdetails.Top100andClientopening.cs)
 CREATE TABLE acttransaction (
     firmnumber numeric,
     vouchernumber varchar2(20),
@@ -495,7 +495,7 @@ CREATE TABLE actsubleglbalance (
 CREATE FUNCTION icnvl(numeric, numeric) RETURNS numeric
     AS $$ SELECT coalesce($1, $2) $$ LANGUAGE sql IMMUTABLE;
 
--- Clientdormant (dashdetails.16.cs), schema browse
+-- Clientdormant (dashdetails.Clientdormant.cs), schema browse
 CREATE SCHEMA browse;
 
 CREATE TABLE browse.icsetup (
@@ -546,7 +546,7 @@ CREATE TABLE browse.icpartreportamts (
     accountno varchar2(20)
 );
 
--- UpdateReportgenstats, Reportstatsdetails (dashdetails.11.cs)
+-- UpdateReportgenstats, Reportstatsdetails (dashdetails.Reportstats.cs)
 CREATE SEQUENCE idmreportsgenstats_seq;
 
 CREATE TABLE idmreportsgenstats (
@@ -571,7 +571,7 @@ CREATE TABLE idmreportsgenstats (
     totaltokenutilized varchar2(20)
 );
 
--- Globalmargin (dashdetails.11.cs)
+-- Globalmargin (dashdetails.Reportstats.cs)
 CREATE TABLE idmfrmaccountstatistics (
     firmnumber varchar2(10),
     firmname varchar2(60),
@@ -605,7 +605,7 @@ CREATE TABLE idmfrmaccountstatistics (
     transactiondate date
 );
 
--- Segregationstatus, PaymentReleasedetails (dashdetails.12.cs); dTofinal_date is text, since the
+-- Segregationstatus, PaymentReleasedetails (dashdetails.SegregationandPaymentRelease.cs); dTofinal_date is text, since the
 -- SQL reads it with the mask 'dd-Mon-yyyy' (a DATE would first become DD/MM/YYYY text, which that
 -- mask rejects: ORA-01843)
 CREATE TABLE tblartradersregn (
@@ -651,7 +651,7 @@ CREATE TABLE psc_aan_tt (
     namfls numeric
 );
 
--- ProductMarkup, SourceMarkup (dashdetails.5.cs)
+-- ProductMarkup, SourceMarkup (dashdetails.Markup.cs)
 CREATE TABLE chcls01 (
     pa$sysid numeric,
     pa$desc varchar2(60),
@@ -685,7 +685,7 @@ CREATE TABLE aracs03 (
     ar$invtotal numeric
 );
 
--- Stampdifference (DashDetails.6.cs)
+-- Stampdifference (dashdetails.Stampdifference.cs)
 CREATE SCHEMA reportbiz;
 
 CREATE TABLE reportbiz.dashd_transactiondetails (
@@ -704,7 +704,7 @@ CREATE TABLE reportbiz.dashd_transactiondetails (
     originator_type varchar2(20)
 );
 
--- ProbableShortagedeliveries (Dashdetails.7.cs)
+-- ProbableShortagedeliveries (dashdetails.ProbableShortagedeliveries.cs)
 CREATE TABLE mv_do_basic_with_status (
     coa_manifesta varchar2(20),
     current_system varchar2(10),

@@ -1,6 +1,6 @@
 namespace initconnect
 {
-    /// <summary>Named by dashdetails.15.cs (using IC = initconnect.dbconnect;), which calls no member of it.</summary>
+    /// <summary>Named by dashdetails.Top100andClientopening.cs (using IC = initconnect.dbconnect;), which calls no member of it.</summary>
     public static class dbconnect
     {
     }

@@ -231,7 +231,7 @@ namespace Oracle.ManagedDataAccess.Client
 
 namespace Oracle.ManagedDataAccess.Types
 {
-    // dashdetails.15.cs names this namespace in a using directive and uses none of its types
+    // dashdetails.Top100andClientopening.cs names this namespace in a using directive and uses none of its types
     internal static class NamespaceMarker
     {
     }

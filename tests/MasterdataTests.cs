@@ -7,7 +7,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails9Tests : DatabaseTest
+    public class MasterdataTests : DatabaseTest
     {
         private static readonly DateTime Day = Date(2024, 3, 15);
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails6Tests : DatabaseTest
+    public class StampdifferenceTests : DatabaseTest
     {
         private static object Loan(string tcLoan, string tcType, string tcStatus, string tcDecision, DateTime tdStamped, int tnDay = 15) => new
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails5Tests : DatabaseTest
+    public class MarkupTests : DatabaseTest
     {
         private static object Markup(decimal tnSysid, string tcDesc, string tcAmttype, string tcDelflag = null, string tcDirect = "Y", string tcFirm = "F1") => new
         {

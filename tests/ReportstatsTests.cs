@@ -6,7 +6,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails11Tests : DatabaseTest
+    public class ReportstatsTests : DatabaseTest
     {
         private DataRow[] Stats(string tcFirm) => Dashdetails.Reportstatsdetails(Date(2024, 3, 15), Connect(tcFirm)).Rows.Cast<DataRow>()
             .OrderBy(r => r["sequencenumber"]).ToArray();

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails4Tests : DatabaseTest
+    public class SttdifferenceTests : DatabaseTest
     {
         [Fact]
         public void SttdifferenceFailsWithTheDatabasesErrorAndDropsTheConnection()

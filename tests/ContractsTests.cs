@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails8Tests : DatabaseTest
+    public class ContractsTests : DatabaseTest
     {
         private static object Contract(string tcOwner, decimal tnReserve, decimal tnBalance, string tcClient = "021000401", string tcFirm = "F1", int tnDay = 15) => new
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails12Tests : DatabaseTest
+    public class SegregationandPaymentReleaseTests : DatabaseTest
     {
         private static object Ledger(int tnFirm, decimal tnAmount, DateTime? tdLockout) => new
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails10Tests : DatabaseTest
+    public class CategorydetailsTests : DatabaseTest
     {
         private static object Bill(string tcType, DateTime tdTran, string tcOst, decimal tnAmount, string tcTag, decimal tnBalance = 0m, string tcRef = null) => new
         {

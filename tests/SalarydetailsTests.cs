@@ -6,7 +6,7 @@ using Xunit;
 namespace mgmtdashboard.Tests
 {
     /// <summary>Ps03details, Unpledgedetails and Mg13details: one employee's salary row for 15/03/2024.</summary>
-    public class Dashdetails2Tests : DatabaseTest
+    public class SalarydetailsTests : DatabaseTest
     {
         private static readonly DateTime Day = Date(2024, 3, 15);
 
@@ -34,7 +34,7 @@ namespace mgmtdashboard.Tests
             return loTable.Rows[0];
         }
 
-        public Dashdetails2Tests()
+        public SalarydetailsTests()
         {
             Insert("ldcodemaster", new { chr_codetype = "PGCA", lng_codevalue = 1, chr_description1 = "Staff" },
                 new { chr_codetype = "OTHER", lng_codevalue = 1, chr_description1 = "Not a staff category" });

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails15Tests : DatabaseTest
+    public class Top100andClientopeningTests : DatabaseTest
     {
         private static object Voucher(string tcNumber, string tcPaymode, string tcReceiptmode, string tcStation = null, int tnDay = 15, int tnYear = 2024) => new
         {

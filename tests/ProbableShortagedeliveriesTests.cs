@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails7Tests : DatabaseTest
+    public class ProbableShortagedeliveriesTests : DatabaseTest
     {
         // an order line of firm F1 on 15/03/2024 that passes the filters all branches share
         private static object Line(string tcItem, decimal tnQty = 1, string tcBrgr = "B", string tcSecoldesc = "S", string tcFirm = "F1",

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace mgmtdashboard.Tests
 {
-    public class Dashdetails3Tests : DatabaseTest
+    public class BilldetailsTests : DatabaseTest
     {
         private static readonly DateTime Day = Date(2024, 3, 15);
 

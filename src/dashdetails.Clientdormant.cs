@@ -1,14 +1,7 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
-using System.Data.SqlClient;
-using System.Diagnostics;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using System.Timers;
-using System.Web;
-using System.Messaging;
 
 using Ldcommon;
 namespace mgmtdashboard

@@ -1,10 +1,7 @@
 using System;
-using System.Linq;
 using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
-using Ldcommon;
 using System.Data;
-using Microsoft.VisualBasic;
 namespace mgmtdashboard
 {
     public partial class dashdetails

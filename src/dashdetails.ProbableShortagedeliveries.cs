@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Ldcommon;
 using Oracle.ManagedDataAccess.Client;

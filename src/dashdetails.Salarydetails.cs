@@ -1,14 +1,9 @@
 using System;
 using System.Data;
-using System.Linq;
-using System.Data.SqlClient;
-using System.Runtime.InteropServices;
 
 using Oracle.ManagedDataAccess.Client;
 using Ldcommon;
-using System.Diagnostics;
 using System.Reflection;
-using System.Text.RegularExpressions;
 
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Data;
-using Ldcommon;
 using System.Reflection;
 
 namespace mgmtdashboard

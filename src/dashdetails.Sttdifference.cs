@@ -1,8 +1,5 @@
 using System;
 using System.Data;
-using System.Diagnostics;
-using System.Linq;
-using System.Windows.Forms;
 using Oracle.ManagedDataAccess.Client;
 using ldcommonclasslibrary = Ldcommon.ldclasslibrary;
 

@@ -1,13 +1,9 @@
 using System;
 using System.Data;
-using System.Linq;
-using IC = initconnect.dbconnect;
 using LD = Ldcommon.ldclasslibrary;
 using Ldcommon;
 using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
-using System.Data.OleDb;
 namespace mgmtdashboard
 {
     /// <summary>

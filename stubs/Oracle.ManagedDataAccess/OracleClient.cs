@@ -228,11 +228,3 @@ namespace Oracle.ManagedDataAccess.Client
         }
     }
 }
-
-namespace Oracle.ManagedDataAccess.Types
-{
-    // dashdetails.Top100andClientopening.cs names this namespace in a using directive and uses none of its types
-    internal static class NamespaceMarker
-    {
-    }
-}

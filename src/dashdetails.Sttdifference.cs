@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using ldcommonclasslibrary = Ldcommon.ldclasslibrary;
+using Ldcommon;
 
 namespace mgmtdashboard
 {
@@ -13,7 +13,7 @@ namespace mgmtdashboard
         /// disposes gcConn and sets it to null, so the caller must supply a new connection before
         /// calling again.
         /// </summary>
-        public DataTable Sttdifference(DateTime tdTransactiondate, ldcommonclasslibrary loLdcommon)
+        public DataTable Sttdifference(DateTime tdTransactiondate, ldclasslibrary loLdcommon)
         {
             string lsSql = null;
 

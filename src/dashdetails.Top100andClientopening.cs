@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using LD = Ldcommon.ldclasslibrary;
 using Ldcommon;
 using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
@@ -18,7 +17,7 @@ namespace mgmtdashboard
         /// Returns every voucher of the day whose payment mode is an active external payment mode.
         /// No row limit is applied.
         /// </summary>
-        public DataTable Top100payment(DateTime tdTransactiondate, LD loLdcommon)
+        public DataTable Top100payment(DateTime tdTransactiondate, ldclasslibrary loLdcommon)
         {
             string lcsqlstring = null;
             try
@@ -148,7 +147,7 @@ namespace mgmtdashboard
         /// Same query as Top100payment, with two differences: it filters on active external receipt
         /// modes, and the station join has no isactive condition.
         /// </summary>
-        public DataTable Top100receipt(DateTime tdTransactiondate,LD loLdcommon)
+        public DataTable Top100receipt(DateTime tdTransactiondate,ldclasslibrary loLdcommon)
         {
             string lcsqlstring = null;
             try
@@ -247,7 +246,7 @@ namespace mgmtdashboard
         /// Reads the day's sub-ledger adjustment rows. No payment or receipt mode filter is
         /// applied.
         /// </summary>
-        public DataTable Top100manualcredit(DateTime tdTransactiondate, LD loLdcommon)
+        public DataTable Top100manualcredit(DateTime tdTransactiondate, ldclasslibrary loLdcommon)
         {
             string lcsqlstring = null;
             try
@@ -348,7 +347,7 @@ namespace mgmtdashboard
         /// Returns one row per matching actsubleglbalance row, with no grouping per client. The
         /// advance and opening amounts are split into debit and credit columns.
         /// </summary>
-        public DataTable Clientopening(DateTime tdTransactiondate, LD loLdcommon)
+        public DataTable Clientopening(DateTime tdTransactiondate, ldclasslibrary loLdcommon)
         {
             string lcsqlstring = string.Empty;
             try

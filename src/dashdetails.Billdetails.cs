@@ -122,7 +122,7 @@ namespace mgmtdashboard
                 DataTable dt = new DataTable();
                 // The connection is already open, so Fill leaves it open. It is closed explicitly
                 // below.
-                int i = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(dt);
                 // The name is set so the table can be serialized when it is returned. Callers can
                 // also tell results apart by this name.
                 dt.TableName = "Billprocessdetails";
@@ -144,7 +144,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
+                        str_Err_LineNumber = exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5);
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 // strsql still holds the full query text here, because it is cleared only on
@@ -294,12 +294,12 @@ namespace mgmtdashboard
                 loCommand.BindByName = true;
                 // The firm number is bound as text and compared with s.firmid, so Oracle converts
                 // between the two types.
-                loCommand.Parameters.Add("firmnumber", OracleDbType.Varchar2).Value = Convert.ToString(loLdcommon.gcFirmnumber) ?? string.Empty;
+                loCommand.Parameters.Add("firmnumber", OracleDbType.Varchar2).Value = loLdcommon.gcFirmnumber ?? string.Empty;
                 // The same formatted date fills all the :transactiondate references in this query.
                 loCommand.Parameters.Add("transactiondate", OracleDbType.Varchar2).Value = tdTransactiondate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
                 DataTable dt = new DataTable();
-                int i = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(dt);
                 // The table is named so callers can tell the stamp result from the STT result,
                 // even though both return the same row shape.
                 dt.TableName = "Stampdetails";
@@ -317,7 +317,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
+                        str_Err_LineNumber = exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5);
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 loLdcommon.WriteToErrorLog("DASHBOARD-MGMT-STAMPDETAILS", exc_Error.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "(mgmtdashboard-LDWebServices.ASMX.CS)", strsql);
@@ -443,11 +443,11 @@ namespace mgmtdashboard
                 loCommand.BindByName = true;
                 // The firm number is bound as text, as in Stampdetails. It limits only the STAMP
                 // branches.
-                loCommand.Parameters.Add("firmnumber", OracleDbType.Varchar2).Value = Convert.ToString(loLdcommon.gcFirmnumber) ?? string.Empty;
+                loCommand.Parameters.Add("firmnumber", OracleDbType.Varchar2).Value = loLdcommon.gcFirmnumber ?? string.Empty;
                 loCommand.Parameters.Add("transactiondate", OracleDbType.Varchar2).Value = tdTransactiondate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
                 DataTable dt = new DataTable();
-                int i = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(dt);
                 dt.TableName = "Sttdetails";
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                 {
@@ -463,7 +463,7 @@ namespace mgmtdashboard
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc_Error.StackTrace, @":line\s\d*$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc_Error.StackTrace, @":line\s\d*$").Index > 0)
-                        str_Err_LineNumber = System.Convert.ToString(exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5));
+                        str_Err_LineNumber = exc_Error.StackTrace.Substring(exc_Error.StackTrace.IndexOf("line", 0) + 5);
                 }
                 loLdcommon.gcErrormessage = "Error trace: " + exc_Error.Message + Environment.NewLine + "In Method: " + MethodBase.GetCurrentMethod().Name + "Error Line#: " + str_Err_LineNumber;
                 loLdcommon.WriteToErrorLog("DASHBOARD-MGMT-STTDETAILS", exc_Error.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "(mgmtdashboard-LDWebServices.ASMX.CS)", strsql);

@@ -156,7 +156,7 @@ namespace mgmtdashboard
                     {
                         // Keeps the trace text starting two characters after the first " in ", so
                         // only the part after the marker is logged.
-                        lcstackTrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6));
+                        lcstackTrace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "त्रुटि: " + ex.Message
@@ -291,7 +291,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @" in (.*):line (.*)").Index > 0)
                     {
-                        lcstackTrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6));
+                        lcstackTrace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "त्रुटि: " + ex.Message
@@ -388,7 +388,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @" in (.*):line (.*)").Index > 0)
                     {
-                        lcstackTrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6));
+                        lcstackTrace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" in ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "त्रुटि: " + ex.Message

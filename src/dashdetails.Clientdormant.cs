@@ -43,7 +43,7 @@ namespace mgmtdashboard
                 lcSqlstatement += "b.profileno = '000' ";
                 lcSqlstatement += "AND b.corestclass IS NOT NULL ";
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
-                int lncntRec = loLdcommon.moDataadapter.Fill(loTemp);
+                loLdcommon.moDataadapter.Fill(loTemp);
                 // Temporary amounts are used only when the setup has no profile '000' row with a
                 // corestclass. A single such row switches off both temp CTEs below.
                 Boolean lbUseTemp = loTemp.Rows.Count == 0;
@@ -257,7 +257,7 @@ namespace mgmtdashboard
                 loCommand.BindByName = true;
                 loCommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
-                int lncntRec2 = loLdcommon.moDataadapter.Fill(loBrowseData);
+                loLdcommon.moDataadapter.Fill(loBrowseData);
 
                 loBrowseData.TableName = "browse.cloneoutput";
 
@@ -285,7 +285,7 @@ namespace mgmtdashboard
                 if (Regex.IsMatch(Ex.StackTrace, "dashdetails.cs"))
                 {
                     if (Regex.Match(Ex.StackTrace, "dashdetails.cs").Index > 0)
-                        lcErroryLineNo = Convert.ToString(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("dashdetails.cs", 0) + 6));
+                        lcErroryLineNo = Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("dashdetails.cs", 0) + 6);
                 }
                 loLdcommon.gcErrormessage = "Error Encountered: " + Ex.Message + Environment.NewLine + "Error Source: " +
                     MethodInfo.GetCurrentMethod().Name + " - Line No: " + lcErroryLineNo;

@@ -91,7 +91,7 @@ namespace mgmtdashboard
                     {
                         // The offset of 6 skips the first six characters of the matched text, so
                         // the kept text starts partway into it, at "PROD".
-                        MatchStr = Convert.ToString(doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6));
+                        MatchStr = doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6);
                     }
                 }
                 // The caller reads gcErrormessage after a null result. It holds the exception
@@ -182,7 +182,7 @@ namespace mgmtdashboard
                     {
                         // The offset of 6 skips the first six characters of the matched text, so
                         // the kept text starts partway into it, at "PROD".
-                        MatchStr = Convert.ToString(doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6));
+                        MatchStr = doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "********************************************Error Message   : " + doDatex.Message + Environment.NewLine + "******************************Procedure Name               : " + MethodBase.GetCurrentMethod().Name + "******************************Line No                      :" + MatchStr;

@@ -15,7 +15,7 @@ namespace mgmtdashboard
         public DataTable EarlyPayindeliveries(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon) 
         {
            
-            string lcSql = default(string);
+            string lcSql = null;
             try
             {
                 
@@ -152,7 +152,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "linenumber").Index > 0)
                     {
-                        errorline = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("linenumber", 0) + 10));
+                        errorline = ex.StackTrace.Substring(ex.StackTrace.IndexOf("linenumber", 0) + 10);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error in procedure when calling  " + ex.Message + System.Environment.NewLine + "Error in : " + MethodBase.GetCurrentMethod().Name + "  :  " + errorline;

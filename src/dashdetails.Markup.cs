@@ -74,7 +74,7 @@ namespace mgmtdashboard
                     // AR$TRANSDATE. Changing that constant changes which rows match.
                     loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("transdate", tdTransactiondate.ToString(Ldcommon.ldconstants.DATA_FORMAT_DATE)));
                     DataTable loDt = new DataTable();
-                    int liIteration = loLdcommon.moDataadapter.Fill(loDt);
+                    loLdcommon.moDataadapter.Fill(loDt);
                     // The table name tells this table apart from the "T2" source table when both
                     // are used together.
                     loDt.TableName = "T1";
@@ -101,7 +101,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line[ ]*\d+").Index > 0)
                     {
-                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5));
+                        stackTrace = exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 
@@ -177,7 +177,7 @@ namespace mgmtdashboard
                     loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firno", (object)loLdcommon.gcFirmnumber ?? DBNull.Value));
                     loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("transdate", tdTransactiondate.ToString(Ldcommon.ldconstants.DATA_FORMAT_DATE)));
                     DataTable loDt = new DataTable();
-                    int liIteration = loLdcommon.moDataadapter.Fill(loDt);
+                    loLdcommon.moDataadapter.Fill(loDt);
                     // The "T2" name keeps this table apart from the product table "T1".
                     loDt.TableName = "T2";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -199,7 +199,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line[ ]*\d+").Index > 0)
                     {
-                        stackTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5));
+                        stackTrace = exc.StackTrace.Substring(exc.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 

@@ -132,9 +132,7 @@ namespace mgmtdashboard
                 loCommand.Parameters.Add("firmno", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
                 DataTable ldrInputtable = new DataTable();
-#pragma warning disable CS0219 // Variable is assigned but its value is never used
-                int liCount = loLdcommon.moDataadapter.Fill(ldrInputtable);
-#pragma warning restore CS0219 // Variable is assigned but its value is never used
+                loLdcommon.moDataadapter.Fill(ldrInputtable);
                 // Callers find this result by its table name, so the name must stay stable.
                 ldrInputtable.TableName = "Settled_InputData";
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -156,7 +154,7 @@ namespace mgmtdashboard
                     {
                         // Takes the rest of the stack trace from a fixed offset after the first
                         // occurrence of the marker text.
-                        strReqLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6));
+                        strReqLineNo = ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6);
                     }
                 }
                 // The message combines the library prefix, the exception text, the method name and
@@ -313,7 +311,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, globals.gsLineNumber).Index > 0)
                     {
-                        strReqLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6));
+                        strReqLineNo = ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = globals.gsLdclasslib + ex.Message + Environment.NewLine + globals.gsSourceClass + System.Reflection.MethodBase.GetCurrentMethod().Name + globals.gsLine + strReqLineNo;
@@ -378,9 +376,7 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + "   AND trunc(bcs_acc_trf_dtl_t.Accd_Trd_Rct_Dt)                   = to_date('" + tdTransactiondate.ToString(globals.gsInputDateformat) + "','" + globals.gsInputDateformat + "')";
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcselectstring, loLdcommon.gcConn);
                 DataTable ldrInputtable = new DataTable();
-#pragma warning disable CS0219 // Variable is assigned but its value is never used
-                int liCount = loLdcommon.moDataadapter.Fill(ldrInputtable);
-#pragma warning restore CS0219 // Variable is assigned but its value is never used
+                loLdcommon.moDataadapter.Fill(ldrInputtable);
                 // The returned table is named for callers that look it up among the dashboard
                 // tables.
                 ldrInputtable.TableName = "Datawisepodetails";
@@ -397,7 +393,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, globals.gsLineNumber).Index > 0)
                     {
-                        strReqLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6));
+                        strReqLineNo = ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = globals.gsLdclasslib + ex.Message + Environment.NewLine + globals.gsSourceClass + System.Reflection.MethodBase.GetCurrentMethod().Name + globals.gsLine + strReqLineNo;
@@ -470,9 +466,7 @@ namespace mgmtdashboard
                 lcselectstring = lcselectstring + " and accd_trf_cd Like 'PLG%' ";
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcselectstring, loLdcommon.gcConn);
                 DataTable ldrInputtable = new DataTable();
-#pragma warning disable CS0219 // Variable is assigned but its value is never used
-                int liCount = loLdcommon.moDataadapter.Fill(ldrInputtable);
-#pragma warning restore CS0219 // Variable is assigned but its value is never used
+                loLdcommon.moDataadapter.Fill(ldrInputtable);
                 // The returned table is named for callers that pick out the dynamic pledge result.
                 ldrInputtable.TableName = "DynamicPledge";
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -488,7 +482,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, globals.gsLineNumber).Index > 0)
                     {
-                        strReqLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6));
+                        strReqLineNo = ex.StackTrace.Substring(ex.StackTrace.IndexOf(globals.gsLineNumber, 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = globals.gsLdclasslib + ex.Message + Environment.NewLine + globals.gsSourceClass + System.Reflection.MethodBase.GetCurrentMethod().Name + globals.gsLine + strReqLineNo;

@@ -212,7 +212,7 @@ namespace mgmtdashboard
                         loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmno", loLdcommon.gcFirmnumber));
                         // Sent as text in the dd/MM/yyyy format that the query's to_date expects.
                         loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("transdate", tdTransactiondate.ToString("dd/MM/yyyy")));
-                        Int32 cdd1 = loLdcommon.moDataadapter.Fill(lodatatable);
+                        loLdcommon.moDataadapter.Fill(lodatatable);
                         // Overwrites gcErrormessage even on success, so after a non-null result it
                         // holds the row count, not an error.
                         loLdcommon.gcErrormessage = "rows returned: " + lodatatable.Rows.Count.ToString();

@@ -524,7 +524,7 @@ namespace mgmtdashboard
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("ptrxdate", OracleDbType.Date).Value = tdTransactiondate.Date;
                 // Fill opens and closes the connection itself only when it is not already open.
                 // Here it is always open, because of the check at the top.
-                int lnRowcount = loLdcommon.moDataadapter.Fill(loDataTable);
+                loLdcommon.moDataadapter.Fill(loDataTable);
 
 
                 // The statement is cleared only after a successful fill. From here on, a failure
@@ -548,7 +548,7 @@ namespace mgmtdashboard
                 {
                     if ((Regex.Match(ex.StackTrace, "line").Index > 0))
                     {
-                        lcMethodName = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        lcMethodName = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 // The message joins the exception text, this method's name and the trace fragment.

@@ -30,9 +30,7 @@ namespace mgmtdashboard
                 // check for the database connection state
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-#pragma warning disable CS0162 // Unreachable code detected
-                    loLdcommon.gcErrormessage = "Not connected to database."; ;
-#pragma warning restore CS0162 // Unreachable code detected
+                    loLdcommon.gcErrormessage = "Not connected to database.";
                     return 0;
                 }
 
@@ -63,7 +61,7 @@ namespace mgmtdashboard
                     // get sequnece number to update/insert record
                     lcSparam_lob = " SELECT idmreportsgenstats_seq.nextval as sequencenumber FROM dual";
                     loLdcommon.moDataadapter = new OracleDataAdapter(lcSparam_lob, loLdcommon.gcConn);
-                    int lnresult = loLdcommon.moDataadapter.Fill(loDatatable);
+                    loLdcommon.moDataadapter.Fill(loDatatable);
                     // A zero from the sequence is taken as a failure. Convert.ToInt32 throws if
                     // the sequence value exceeds the Int32 range, and that error goes to the catch
                     // block.
@@ -138,7 +136,7 @@ namespace mgmtdashboard
                 loSmartsqlcmd.Parameters.Add("rectotal", OracleDbType.Int64).Value = tnTotalrecords;
                 loSmartsqlcmd.Parameters.Add("recsuccess", OracleDbType.Int64).Value = tnSucessrecords;
                 loSmartsqlcmd.Parameters.Add("recfailure", OracleDbType.Int64).Value = tnFailurerecords;
-                int loResult = loSmartsqlcmd.ExecuteNonQuery();
+                loSmartsqlcmd.ExecuteNonQuery();
                 loSmarttransaction.Commit();
 
 
@@ -216,9 +214,7 @@ namespace mgmtdashboard
                 // check for the database connection state
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-#pragma warning disable CS0162 // Unreachable code detected
-                    loLdcommon.gcErrormessage = "Not connected to database."; ;
-#pragma warning restore CS0162 // Unreachable code detected
+                    loLdcommon.gcErrormessage = "Not connected to database.";
                     return null;
                 }
 
@@ -270,7 +266,7 @@ namespace mgmtdashboard
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("firmnumber", OracleDbType.Varchar2).Value = loLdcommon.gcFirmnumber;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("transactiondate", OracleDbType.Date).Value = tdTransactiondate.Date;
                 DataTable loDatatable = new DataTable();
-                int lnDto = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 loDatatable.TableName = "Dtreportstatsdetails";
 
                 // The connection is closed here before the finally block disposes it.
@@ -296,7 +292,7 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(loError.StackTrace, ".cs:line").Index > 0)
                     {
-                        lcSerror = Convert.ToString(loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6));
+                        lcSerror = loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error while viewing Dashboard statistics." + loError.Message + Environment.NewLine +
@@ -335,9 +331,7 @@ namespace mgmtdashboard
                 // check for the database connection state
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-#pragma warning disable CS0162 // Unreachable code detected
-                    loLdcommon.gcErrormessage = "Not connected to database."; ;
-#pragma warning restore CS0162 // Unreachable code detected
+                    loLdcommon.gcErrormessage = "Not connected to database.";
                     return null;
                 }
 
@@ -424,7 +418,7 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(loError.StackTrace, ".cs:line").Index > 0)
                     {
-                        lcSerror = Convert.ToString(loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6));
+                        lcSerror = loError.StackTrace.Substring(loError.StackTrace.IndexOf(":line ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error while viewing Dashboard statistics." + loError.Message + Environment.NewLine +

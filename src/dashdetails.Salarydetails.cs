@@ -136,7 +136,7 @@ namespace mgmtdashboard
                 // ':firmnumber' placeholder in the query needs its own parameter. The query has
                 // two, one per branch of the union, so both parameters carry the same firm number.
                 loLdcommon.moDataadapter = new OracleDataAdapter(cmdstr, loLdcommon.gcConn);
-                OracleCommand loCommand = (OracleCommand)loLdcommon.moDataadapter.SelectCommand;
+                OracleCommand loCommand = loLdcommon.moDataadapter.SelectCommand;
                 // This parameter fills the placeholder in the first branch, which reads the
                 // current staff table ldemployee.
                 loCommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
@@ -145,7 +145,7 @@ namespace mgmtdashboard
                 // number of parameters must change with it.
                 loCommand.Parameters.Add("firmnumber2", loLdcommon.gcFirmnumber);
                 System.Data.DataTable loDatatable = new System.Data.DataTable();
-                int i = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 // Callers find the result by this table name.
                 loDatatable.TableName = "PS03DETAILS";
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
@@ -168,7 +168,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6));
+                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 
@@ -282,7 +282,7 @@ namespace mgmtdashboard
             
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(cmdstr, loLdcommon.gcConn);
-                OracleCommand loCommand = (OracleCommand)loLdcommon.moDataadapter.SelectCommand;
+                OracleCommand loCommand = loLdcommon.moDataadapter.SelectCommand;
                 // This and the next parameter fill the two ':firmnumber' placeholders by position,
                 // one per union branch, in the same way as in Ps03details.
                 loCommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
@@ -305,7 +305,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6));
+                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 
@@ -434,13 +434,13 @@ namespace mgmtdashboard
                 
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(cmdstr, loLdcommon.gcConn);
-                OracleCommand loCommand = (OracleCommand)loLdcommon.moDataadapter.SelectCommand;
+                OracleCommand loCommand = loLdcommon.moDataadapter.SelectCommand;
                 // This and the next parameter fill the two ':firmnumber' placeholders by position,
                 // one per union branch, in the same way as in Ps03details.
                 loCommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                 loCommand.Parameters.Add("firmnumber2", loLdcommon.gcFirmnumber);
                 System.Data.DataTable loDatatable = new System.Data.DataTable();
-                int dd = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 loDatatable.TableName = "MG13DETAILS";
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
 
@@ -457,7 +457,7 @@ namespace mgmtdashboard
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6));
+                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 

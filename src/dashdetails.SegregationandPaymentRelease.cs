@@ -108,7 +108,7 @@ namespace mgmtdashboard
 				// on every path.
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcStrsql, loLdcommon.gcConn);
 				DataTable loTable = new DataTable();
-				int nCount = loLdcommon.moDataadapter.Fill(loTable);
+				loLdcommon.moDataadapter.Fill(loTable);
 				loTable.TableName = "tblDashboard";				
 				if((loLdcommon.gcConn.State == ConnectionState.Open))
 				{
@@ -128,7 +128,7 @@ namespace mgmtdashboard
 				{
 					if (System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @"\\([\w\d ]+)\.[[\w\d]*").Index > 0)
 					{
-						lcErrorName = System.Convert.ToString(excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6));
+						lcErrorName = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
 					}
 				}
 				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcErrorName;
@@ -237,7 +237,7 @@ namespace mgmtdashboard
 				loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("pFinancialyear", loLdcommon.gnFinancialyear.ToString()));
 				loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("pFirmnumber", loLdcommon.gcFirmnumber));
 				DataTable loTable = new DataTable();
-				int nCount = loLdcommon.moDataadapter.Fill(loTable);
+				loLdcommon.moDataadapter.Fill(loTable);
 				loTable.TableName = "payrelease";				
 				if((loLdcommon.gcConn.State == ConnectionState.Open))
 				{
@@ -254,7 +254,7 @@ namespace mgmtdashboard
 				{
 					if (System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @"\\([\w\d ]+)\.[[\w\d]*").Index > 0)
 					{
-						lcErrorName = System.Convert.ToString(excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6));
+						lcErrorName = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
 					}
 				}
 				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcErrorName;

@@ -474,7 +474,7 @@ namespace mgmtdashboard
                 // Fill leaves an already open connection open, hence the explicit close below. No
                 // matching rows gives an empty table, so callers get an empty table for "nothing
                 // found" and null only for a failure.
-                int tiResult = loLdcommon.moDataadapter.Fill(loDataTable);
+                loLdcommon.moDataadapter.Fill(loDataTable);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
@@ -494,7 +494,7 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(loError.StackTrace, "699").Index > 0)
                     {
-                        lcMethodName = Convert.ToString(loError.StackTrace.Substring(loError.StackTrace.IndexOf("at", 0) + 6));
+                        lcMethodName = loError.StackTrace.Substring(loError.StackTrace.IndexOf("at", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error while retriving the data" + loError.Message + Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + " " + "Line Number:" + lcMethodName;

@@ -106,7 +106,7 @@ namespace mgmtdashboard
                     // The adapter is kept on loLdcommon rather than in this using block, and the
                     // finally block disposes it.
                     loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                    var liFound = loLdcommon.moDataadapter.Fill(loTable);
+                    loLdcommon.moDataadapter.Fill(loTable);
                 }
                 // From here on, any error is logged with a null SQL text. Errors raised while
                 // building or running the query log the full statement.
@@ -134,7 +134,7 @@ namespace mgmtdashboard
 
                     if (System.Text.RegularExpressions.Regex.Match(exceptionObject.StackTrace, "lineNumber").Index > 0)
                     {
-                        lsCheck = Convert.ToString(exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 10));
+                        lsCheck = exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 10);
                     }
                 }
 

@@ -91,7 +91,7 @@ namespace mgmtdashboard
                 loCommand.Parameters.Add(new OracleParameter("financialyear", loLdcommon.gnFinancialyear));
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
 
-                int i = loLdcommon.moDataadapter.Fill(temptable);
+                loLdcommon.moDataadapter.Fill(temptable);
                 // All three voucher methods name their table "temptable". To put two of them in
                 // one DataSet, rename one first, because a DataSet rejects duplicate table names.
                 temptable.TableName = "temptable";
@@ -116,7 +116,7 @@ namespace mgmtdashboard
                     {
                         // Takes everything after the first "line" match through to the end of the
                         // trace, not just one number.
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        errorlinenum = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -201,7 +201,7 @@ namespace mgmtdashboard
                 loCommand.Parameters.Add(new OracleParameter("financialyear", loLdcommon.gnFinancialyear));
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
 
-                int i = loLdcommon.moDataadapter.Fill(temptable);
+                loLdcommon.moDataadapter.Fill(temptable);
                 temptable.TableName = "temptable";
 
                 lcsqlstring = null;
@@ -219,7 +219,7 @@ namespace mgmtdashboard
                     int ind = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index;
                     if (ind > 0)
                     {
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        errorlinenum = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -303,7 +303,7 @@ namespace mgmtdashboard
                 loCommand.Parameters.Add(new OracleParameter("financialyear", loLdcommon.gnFinancialyear));
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
 
-                int i = loLdcommon.moDataadapter.Fill(temptable);
+                loLdcommon.moDataadapter.Fill(temptable);
                 temptable.TableName = "temptable";
 
                 lcsqlstring = null;
@@ -321,7 +321,7 @@ namespace mgmtdashboard
                     int ind = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index;
                     if (ind > 0)
                     {
-                        errorlinenum = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        errorlinenum = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 loLdcommon.gcErrormessage = " Error Message !!  " + ex.Message + System.Environment.NewLine + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + ".cs :  on  " + System.Reflection.MethodBase.GetCurrentMethod().Name + "    Near Line Number    :  " + errorlinenum;
@@ -419,7 +419,7 @@ namespace mgmtdashboard
                 int errorlinenum = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "line"))
                 {
-                   if ( Conversion.Val( System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index)  > 0)
+                   if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
                         errorlinenum = (int)Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }

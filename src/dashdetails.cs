@@ -273,7 +273,7 @@ namespace mgmtdashboard
 
                 DataTable lodatatable = new DataTable();
 
-                int liResult = loLdcommon.moDataadapter.Fill(lodatatable);
+                loLdcommon.moDataadapter.Fill(lodatatable);
 
                 // The table name lets callers find this result by name, for example after it is
                 // added to a DataSet.
@@ -309,7 +309,7 @@ namespace mgmtdashboard
                 {
                     if (Regex.Match(ex.StackTrace, "(\\d){1,}").Index > 0)
                     {
-                        lcLineofcodenumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        lcLineofcodenumber = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 // 13625 General error.                 

@@ -27,12 +27,7 @@ namespace mgmtdashboard
                 // message. The finally block still runs and disposes the connection.
                 if (loLdcommon.gcConn.State != System.Data.ConnectionState.Open)
                 {
-                    switch (1)
-                    {
-                        case 1:
-                            loLdcommon.gcErrormessage = "V1.1.1.1 (4642): " + Ldcommon.ldconstants.DataBaseNotOpen;
-                            break;
-                    }
+                    loLdcommon.gcErrormessage = "V1.1.1.1 (4642): " + Ldcommon.ldconstants.DataBaseNotOpen;
                     return null;
                 }
                 else
@@ -145,12 +140,7 @@ namespace mgmtdashboard
             {
                 if (loLdcommon.gcConn.State != System.Data.ConnectionState.Open)
                 {
-                    switch (1)
-                    {
-                        case 1:
-                            loLdcommon.gcErrormessage = "V1.1.1.1 (4888): " + Ldcommon.ldconstants.DataBaseNotOpen;
-                            break;
-                    }
+                    loLdcommon.gcErrormessage = "V1.1.1.1 (4888): " + Ldcommon.ldconstants.DataBaseNotOpen;
                     return null;
                 }
                 else

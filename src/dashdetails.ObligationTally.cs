@@ -17,11 +17,10 @@ namespace mgmtdashboard
         public DataTable ObligationTally(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon, Int32 tnIncludecustodian)
         {
             string lcWherec = string.Empty;
-            var oConn = loLdcommon.gcConn;
 
             try
             {
-                if (oConn.State != ConnectionState.Open)
+                if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     loLdcommon.gcErrormessage = "Database connection is not open";
                     return null;
@@ -34,9 +33,9 @@ namespace mgmtdashboard
                     {
                         loLdcommon.gcErrormessage = "Framework code compiled wrongly." + Environment.NewLine
                             + "Recompile the code as x64 platform";
-                        if (oConn.State == ConnectionState.Open)
+                        if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
-                            oConn.Close();
+                            loLdcommon.gcConn.Close();
                         }
                         return null;
                     }
@@ -217,9 +216,9 @@ namespace mgmtdashboard
                         // holds the row count, not an error.
                         loLdcommon.gcErrormessage = "rows returned: " + lodatatable.Rows.Count.ToString();
 
-                        if (oConn.State == ConnectionState.Open)
+                        if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
-                            oConn.Close();
+                            loLdcommon.gcConn.Close();
                         }
 
                         // The SQL text is cleared here, so the catch block logs it only when the
@@ -249,9 +248,9 @@ namespace mgmtdashboard
                 // rerun.
                 loLdcommon.WriteToErrorLog("mgmtdashboard dashdetails.cs ", loEx.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "dashboard", lcWherec);
 
-                if (oConn.State == ConnectionState.Open)
+                if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
-                    oConn.Close();
+                    loLdcommon.gcConn.Close();
                 }
                 return null;
             }

@@ -28,14 +28,12 @@ namespace mgmtdashboard
 				{
 					if(System.Environment.Is64BitProcess == false)
 					{
+						loLdcommon.gcErrormessage = "Please install 64 bit oracle provider to Run this software";
+						if((loLdcommon.gcConn.State == ConnectionState.Open))
 						{
-							loLdcommon.gcErrormessage = "Please install 64 bit oracle provider to Run this software";
-							if((loLdcommon.gcConn.State == ConnectionState.Open))
-							{
-								loLdcommon.gcConn.Close();
-							}
-							return null;
+							loLdcommon.gcConn.Close();
 						}
+						return null;
 					}
 				}
 					
@@ -177,14 +175,12 @@ namespace mgmtdashboard
 				{
 					if(System.Environment.Is64BitProcess == false)
 					{
+						loLdcommon.gcErrormessage = "Please install 64 bit oracle provider to Run this software";
+						if((loLdcommon.gcConn.State == ConnectionState.Open))
 						{
-							loLdcommon.gcErrormessage = "Please install 64 bit oracle provider to Run this software";
-							if((loLdcommon.gcConn.State == ConnectionState.Open))
-							{
-								loLdcommon.gcConn.Close();
-							}
-							return null;
+							loLdcommon.gcConn.Close();
 						}
+						return null;
 					}
 				}
 					

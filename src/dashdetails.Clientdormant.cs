@@ -279,16 +279,16 @@ namespace mgmtdashboard
             }
             catch (Exception Ex)
             {
-                string lcErroryLineNo = string.Empty;
+                string lcErrorLineNo = string.Empty;
                 // Line info exists only when the stack trace names this file, which depends on
                 // debugging symbols. Otherwise it stays empty.
                 if (Regex.IsMatch(Ex.StackTrace, "dashdetails.cs"))
                 {
                     if (Regex.Match(Ex.StackTrace, "dashdetails.cs").Index > 0)
-                        lcErroryLineNo = Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("dashdetails.cs", 0) + 6);
+                        lcErrorLineNo = Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("dashdetails.cs", 0) + 6);
                 }
                 loLdcommon.gcErrormessage = "Error Encountered: " + Ex.Message + Environment.NewLine + "Error Source: " +
-                    MethodInfo.GetCurrentMethod().Name + " - Line No: " + lcErroryLineNo;
+                    MethodInfo.GetCurrentMethod().Name + " - Line No: " + lcErrorLineNo;
                 loLdcommon.WriteToErrorLog(MethodInfo.GetCurrentMethod().Name, Ex.StackTrace, loLdcommon.gcErrormessage, "", "dashdetails.cs", lcSqlstatement);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();

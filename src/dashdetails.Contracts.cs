@@ -67,9 +67,9 @@ namespace mgmtdashboard
                 // so this yields no rows rather than an error.
                 loDataadapter.SelectCommand.Parameters.Add("lcFirmnumber", OracleDbType.Varchar2).Value = (object)loLdcommon.gcFirmnumber ?? DBNull.Value;
                 loLdcommon.moDataadapter = loDataadapter;
-                DataTable loUserPasswordtbl = new DataTable();
-                loLdcommon.moDataadapter.Fill(loUserPasswordtbl);
-                loUserPasswordtbl.TableName = "tspaccount";
+                DataTable loContracttbl = new DataTable();
+                loLdcommon.moDataadapter.Fill(loContracttbl);
+                loContracttbl.TableName = "tspaccount";
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
@@ -78,28 +78,28 @@ namespace mgmtdashboard
                 // This is also set on success, so gcErrormessage is never left holding an earlier
                 // failure after this call succeeds.
                 loLdcommon.gcErrormessage = "******************************Procedure Name               :MgmtContractDetails******";
-                return loUserPasswordtbl;
+                return loContracttbl;
             }
-            catch (Exception doDatex)
+            catch (Exception ex)
             {
                 string MatchStr = string.Empty;
                 // The text after the stack trace entry is kept as the "Line No" part of the
                 // message. Index > 0 skips a match at the very start of the trace.
-                if (Regex.IsMatch(doDatex.StackTrace, "at TASPROD"))
+                if (Regex.IsMatch(ex.StackTrace, "at TASPROD"))
                 {
-                    if (Regex.Match(doDatex.StackTrace, "at TASPROD").Index > 0)
+                    if (Regex.Match(ex.StackTrace, "at TASPROD").Index > 0)
                     {
                         // The offset of 6 skips the first six characters of the matched text, so
                         // the kept text starts partway into it, at "PROD".
-                        MatchStr = doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6);
+                        MatchStr = ex.StackTrace.Substring(ex.StackTrace.IndexOf("at TASPROD", 0) + 6);
                     }
                 }
                 // The caller reads gcErrormessage after a null result. It holds the exception
                 // message, the method name and the trace excerpt.
-                loLdcommon.gcErrormessage = "********************************************Error Message   : " + doDatex.Message + Environment.NewLine + "******************************Procedure Name               : " + MethodBase.GetCurrentMethod().Name + "******************************Line No                      :" + MatchStr;
+                loLdcommon.gcErrormessage = "********************************************Error Message   : " + ex.Message + Environment.NewLine + "******************************Procedure Name               : " + MethodBase.GetCurrentMethod().Name + "******************************Line No                      :" + MatchStr;
                 // The SQL text is logged with the error. It is still set here, because it is only
                 // cleared after a successful fill.
-                loLdcommon.WriteToErrorLog("Error Message   : ", doDatex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "&BtnClick_MgmtDashboard", lcSqlstatement);
+                loLdcommon.WriteToErrorLog("Error Message   : ", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "&BtnClick_MgmtDashboard", lcSqlstatement);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
@@ -173,20 +173,20 @@ namespace mgmtdashboard
                 loLdcommon.gcErrormessage = "******************************Procedure Name               :MgmtContractDetails******";
                 return loMarkuptbl;
             }
-            catch (Exception doDatex)
+            catch (Exception ex)
             {
                 string MatchStr = string.Empty;
-                if (Regex.IsMatch(doDatex.StackTrace, "at TASPROD"))
+                if (Regex.IsMatch(ex.StackTrace, "at TASPROD"))
                 {
-                    if (Regex.Match(doDatex.StackTrace, "at TASPROD").Index > 0)
+                    if (Regex.Match(ex.StackTrace, "at TASPROD").Index > 0)
                     {
                         // The offset of 6 skips the first six characters of the matched text, so
                         // the kept text starts partway into it, at "PROD".
-                        MatchStr = doDatex.StackTrace.Substring(doDatex.StackTrace.IndexOf("at TASPROD", 0) + 6);
+                        MatchStr = ex.StackTrace.Substring(ex.StackTrace.IndexOf("at TASPROD", 0) + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = "********************************************Error Message   : " + doDatex.Message + Environment.NewLine + "******************************Procedure Name               : " + MethodBase.GetCurrentMethod().Name + "******************************Line No                      :" + MatchStr;
-                loLdcommon.WriteToErrorLog("Error Message   : ", doDatex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "&BtnClick_MgmtDashboard", lcSqlstatement);
+                loLdcommon.gcErrormessage = "********************************************Error Message   : " + ex.Message + Environment.NewLine + "******************************Procedure Name               : " + MethodBase.GetCurrentMethod().Name + "******************************Line No                      :" + MatchStr;
+                loLdcommon.WriteToErrorLog("Error Message   : ", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "&BtnClick_MgmtDashboard", lcSqlstatement);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();

@@ -543,17 +543,17 @@ namespace mgmtdashboard
             {
                 // This holds the stack-trace text after the first "line" marker. It stays empty
                 // when there is no marker or when the marker starts the trace.
-                string lcMethodName = string.Empty;
+                string lcLinenumber = string.Empty;
                 if ((Regex.IsMatch(ex.StackTrace, "line")))
                 {
                     if ((Regex.Match(ex.StackTrace, "line").Index > 0))
                     {
-                        lcMethodName = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
+                        lcLinenumber = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 // The message joins the exception text, this method's name and the trace fragment.
                 // Callers read it after a null return.
-                loLdcommon.gcErrormessage = "From catch: " + ex.Message + Environment.NewLine + "Method Level:" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "/Errorat" + lcMethodName;
+                loLdcommon.gcErrormessage = "From catch: " + ex.Message + Environment.NewLine + "Method Level:" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "/Errorat" + lcLinenumber;
                 // The SQL text built so far is logged, so a failure during Fill records the full
                 // statement.
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "frmmanagementdashboard.aspx", lcSqlstatement);

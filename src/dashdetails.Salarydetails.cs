@@ -160,20 +160,20 @@ namespace mgmtdashboard
             #region Catch
             catch (Exception e)
             {
-                string tlineno = string.Empty;
+                string lcLineno = string.Empty;
                 // The line text is taken from the first ':line' in the stack trace to the end of
                 // the trace. The +6 skips ':line' and the space that follows it. If the trace has
-                // no ':line' marker, tlineno stays empty.
+                // no ':line' marker, lcLineno stays empty.
                 if (System.Text.RegularExpressions.Regex.IsMatch(e.StackTrace, @":line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
+                        lcLineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 
                 }
-                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + tlineno;
+                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + lcLineno;
                 // The full query is logged so that the SQL that failed can be rerun as it was.
                 loLdcommon.WriteToErrorLog("mgmtdashboard.dashdetails", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, string.Empty, cmdstr);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
@@ -300,17 +300,17 @@ namespace mgmtdashboard
             #region Catch
             catch (Exception e)
             {
-                string tlineno = string.Empty;
+                string lcLineno = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(e.StackTrace, @":line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
+                        lcLineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 
                 }
-                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + tlineno;
+                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + lcLineno;
                 loLdcommon.WriteToErrorLog("mgmtdashboard.dashdetails", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, string.Empty, cmdstr);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
 
@@ -452,17 +452,17 @@ namespace mgmtdashboard
             #region Catch
             catch (Exception e)
             {
-                string tlineno = string.Empty;
+                string lcLineno = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(e.StackTrace, @":line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        tlineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
+                        lcLineno = e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6);
                     }
 
 
                 }
-                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + tlineno;
+                loLdcommon.gcErrormessage = ErrorCode(861) + e.Message + Environment.NewLine + " on Line no : " + MethodBase.GetCurrentMethod().Name + ":Line:" + lcLineno;
                 loLdcommon.WriteToErrorLog("mgmtdashboard.dashdetails", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, string.Empty, cmdstr);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
 

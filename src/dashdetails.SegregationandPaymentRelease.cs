@@ -118,7 +118,7 @@ namespace mgmtdashboard
 			}
 			catch (System.Exception excep)
 			{
-				string lcErrorName = string.Empty;
+				string lcCodeline = string.Empty;
 				// The code-line text is everything in the stack trace from six characters past its
 				// first dot. It is taken only when the pattern matches past the start of the
 				// trace.
@@ -126,10 +126,10 @@ namespace mgmtdashboard
 				{
 					if (System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @"\\([\w\d ]+)\.[[\w\d]*").Index > 0)
 					{
-						lcErrorName = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
+						lcCodeline = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
 					}
 				}
-				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcErrorName;
+				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcCodeline;
 				// lcStrsql is set to null only after a successful fill, so the SQL reaches the log
 				// only on failure.
 				loLdcommon.WriteToErrorLog("ldreports", excep.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, @"", lcStrsql);
@@ -245,15 +245,15 @@ namespace mgmtdashboard
 			}
 			catch (System.Exception excep)
 			{
-				string lcErrorName = string.Empty;
+				string lcCodeline = string.Empty;
 				if (System.Text.RegularExpressions.Regex.IsMatch(excep.StackTrace, @"\\([\w\d ]+)\.[[\w\d]*"))
 				{
 					if (System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @"\\([\w\d ]+)\.[[\w\d]*").Index > 0)
 					{
-						lcErrorName = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
+						lcCodeline = excep.StackTrace.Substring(excep.StackTrace.IndexOf(".", 0) + 6);
 					}
 				}
-				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcErrorName;
+				loLdcommon.gcErrormessage = "Message :" + excep.Message + System.Environment.NewLine + " Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + @" code line : " + lcCodeline;
 				loLdcommon.WriteToErrorLog("ldreports", excep.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, @"", lcStrsql);
 				if((loLdcommon.gcConn.State == ConnectionState.Open))
 				{

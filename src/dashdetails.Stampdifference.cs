@@ -486,18 +486,18 @@ namespace mgmtdashboard
             }
             catch (Exception loError)
             {
-                String lcMethodName = string.Empty;
-                // lcMethodName stays empty unless this text occurs in the stack trace after its
+                String lcLinenumber = string.Empty;
+                // lcLinenumber stays empty unless this text occurs in the stack trace after its
                 // first character. When it does, the kept text starts six characters after the
                 // first "at".
                 if (Regex.IsMatch(loError.StackTrace, "699"))
                 {
                     if (Regex.Match(loError.StackTrace, "699").Index > 0)
                     {
-                        lcMethodName = loError.StackTrace.Substring(loError.StackTrace.IndexOf("at", 0) + 6);
+                        lcLinenumber = loError.StackTrace.Substring(loError.StackTrace.IndexOf("at", 0) + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error while retriving the data" + loError.Message + Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + " " + "Line Number:" + lcMethodName;
+                loLdcommon.gcErrormessage = "Error while retriving the data" + loError.Message + Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + " " + "Line Number:" + lcLinenumber;
                 // The partly or fully built query is logged with the stack trace, so the failing
                 // SQL can be read from the log.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, loError.StackTrace, loLdcommon.gcErrormessage, "", "", lcQuery);

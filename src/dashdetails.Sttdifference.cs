@@ -123,25 +123,25 @@ namespace mgmtdashboard
             }
             catch (Exception exceptionObject)
             {
-                string lsCheck = string.Empty;
+                string lsLinenumber = string.Empty;
 
 
 
-                // lsCheck stays empty unless "lineNumber" appears in the stack trace after its
+                // lsLinenumber stays empty unless "lineNumber" appears in the stack trace after its
                 // first character.
                 if (System.Text.RegularExpressions.Regex.IsMatch(exceptionObject.StackTrace, "lineNumber"))
                 {
 
                     if (System.Text.RegularExpressions.Regex.Match(exceptionObject.StackTrace, "lineNumber").Index > 0)
                     {
-                        lsCheck = exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 10);
+                        lsLinenumber = exceptionObject.StackTrace.Substring(exceptionObject.StackTrace.IndexOf("lineNumber", 0) + 10);
                     }
                 }
 
 
                 // GetCurrentMethod().Name resolves to "Sttdifference" here, so the message and the
                 // log entry both name this method.
-                loLdcommon.gcErrormessage = "Selection Error!!! " + exceptionObject.Message + Environment.NewLine + "Method Name:" + System.Reflection.MethodBase.GetCurrentMethod().Name + "," + "Line Number:" + lsCheck;
+                loLdcommon.gcErrormessage = "Selection Error!!! " + exceptionObject.Message + Environment.NewLine + "Method Name:" + System.Reflection.MethodBase.GetCurrentMethod().Name + "," + "Line Number:" + lsLinenumber;
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, exceptionObject.StackTrace, loLdcommon.gcErrormessage, "", "StackTrace", lsSql);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)

@@ -157,7 +157,7 @@ namespace mgmtdashboard
                 }
                 loLdcommon.gcErrormessage = "Error in procedure when calling  " + ex.Message + System.Environment.NewLine + "Error in : " + MethodBase.GetCurrentMethod().Name + "  :  " + errorline;
                 // The SQL text is logged with the error. It is null only if the failure happened
-                // after line 126.
+                // after the rows were read and the text was cleared.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "", lcSql);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                 return null;

@@ -303,7 +303,7 @@ namespace mgmtdashboard
                 string lcLineofcodenumber = string.Empty;
 
                 // The code tries to recover a line number from the stack trace. It takes the text
-                // starting six characters after the first "line". If nothing matches, the log line
+                // after the first "line" and the space that follows it. If nothing matches, the log line
                 // ends with an empty number.
                 if (Regex.IsMatch(ex.StackTrace, "(\\d){1,}"))
                 {
